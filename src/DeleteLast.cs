@@ -58,8 +58,8 @@ namespace Prediktor1
             info.AddValue("Name1", blockName);
         }
         /// <summary>
-        /// Loading constructor: restores what GetObjectData wrote and casts Form.ActiveForm to
-        /// Form1, so the main window must be active while loading. It then rewires handlers and
+        /// Loading constructor: restores what GetObjectData wrote and casts the stream's context
+        /// (else Form.ActiveForm) to Form1. It then rewires handlers and
         /// adds the block to the parent's canvas, tooltip, block list and tree view. The spinner
         /// value is not among the saved values.
         /// </summary>
@@ -71,7 +71,7 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            parrent = (Form1)Form.ActiveForm;
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             this.BackColor = Color.White;
             this.Visible = true;
             this.BackgroundImageLayout = ImageLayout.Stretch;
@@ -135,9 +135,9 @@ namespace Prediktor1
             // unchanged.
             if (form.numericUpDown1.Value > 0 && form.numericUpDown1.Value < data.Rows.Count)
             {
-                // Keeps only rows whose AutoID is below the spinner value, so the table needs an
-                // AutoID column; with spinner 3, rows with AutoID 0, 1 and 2 are copied.
-                DataRow[] results = data.Select("AutoID < " + ((int)form.numericUpDown1.Value).ToString());
+                // Keeps all but the last spinner-value rows, as inputCheck forwards: 100 rows with
+                // spinner 3 keep the first 97.
+                DataRow[] results = data.Select().Take(data.Rows.Count - (int)form.numericUpDown1.Value).ToArray();
                 // Clone copies the columns without rows, so ImportRow fills a table of the same
                 // shape.
                 objDataTable = data.Clone();

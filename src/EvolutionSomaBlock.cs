@@ -66,9 +66,9 @@ namespace Prediktor1
             sensors = (System.Collections.ArrayList)info.GetValue("Sensors1", typeof(System.Collections.ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            // The parent is taken from the active form as Form1; this constructor does not restore
-            // nn, schema or packet.
-            parrent = (Form1)Form.ActiveForm;
+            // The parent is the stream's context (else the active form) as Form1; this constructor does not restore
+            // nn (somaTrainingSession finds it), schema or packet.
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             //this
             this.BackColor = Color.White;
             this.Visible = true;
@@ -120,7 +120,8 @@ namespace Prediktor1
 
         public void somaTrainingSession(NeuralNetworkT.NeuralNet net, bool onlyEA)
         {
-            
+            // A loaded block has no editor form yet; it is the one of the network's block.
+            if (nn == null) nn = net.owner.form;
             // The main form's neuron count minus the size of its perception layer is passed to
             // Train as PersonsNeuralIndex.
             int PersonsNeuralIndex = nn.parrent.neuronCount - nn.parrent.net.PerceptionLayer.Count;

@@ -51,7 +51,8 @@ namespace Prediktor1
             info.AddValue("Name1", blockName);
         }
         /// <summary>
-        /// Loading constructor: Form.ActiveForm must be the main Form1 window, since the block adds
+        /// Loading constructor: the main Form1 window (the stream's context, else Form.ActiveForm)
+        /// must be the owner, since the block adds
         /// itself to that form's canvas, block list and tree view. The step is not restored from
         /// the stream.
         /// </summary>
@@ -63,7 +64,7 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            parrent = (Form1)Form.ActiveForm;
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             this.BackColor = Color.White;
             this.Visible = true;
             this.BackgroundImageLayout = ImageLayout.Stretch;

@@ -60,9 +60,9 @@ namespace Prediktor1
             sensors = (System.Collections.ArrayList)info.GetValue("Sensors1", typeof(System.Collections.ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            // The parent comes from the active form, which must be the main form while a layout
-            // loads; the registration calls below depend on it.
-            parrent = (Form1)Form.ActiveForm;
+            // The parent is the main form handed in as the stream's context, else the active form;
+            // the registration calls below depend on it.
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             //this
             this.BackColor = Color.White;
             this.Visible = true;
@@ -137,11 +137,12 @@ namespace Prediktor1
                 int counter1 = 0;
                 for (int i = 0; i < data.Rows.Count; i++)
                 {
-                    // counter1 counts rows since the last flush. Once it passes groupBy, the
-                    // collected rows are averaged into one output row, and only then is the
-                    // current row imported, so that row starts the next group.
+                    // counter1 counts the rows collected since the last flush. Once groupBy rows
+                    // are collected they are averaged into one output row; a last, incomplete
+                    // group is dropped, so the output has floor(rows / groupBy) rows.
+                    blockdata.ImportRow(data.Rows[i]);
                     ++counter1;
-                    if (counter1 > groupBy)
+                    if (counter1 == groupBy)
                     {
 
                         DataRow newrow;
@@ -168,7 +169,6 @@ namespace Prediktor1
                         // the next group.
                         blockdata.Clear();
                     }
-                    blockdata.ImportRow(data.Rows[i]);
                 }
                 objDataTable = output;
             }

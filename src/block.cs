@@ -175,7 +175,7 @@ namespace Prediktor1
         { }
 
 
-        public void setImage(bool ok)
+        public void setImage(bool ok = false)
         {
             if (!ok) this.BackgroundImage = image[0];
             else this.BackgroundImage = image[1];

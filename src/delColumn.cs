@@ -55,9 +55,8 @@ namespace Prediktor1
             sensors = (System.Collections.ArrayList)info.GetValue("Sensors1", typeof(System.Collections.ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            // The parent is read from the active form, so the main form must be active while a
-            // layout loads.
-            parrent = (Form1)Form.ActiveForm;
+            // The parent is the main form handed in as the stream's context, else the active form.
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             //this
             this.BackColor = Color.White;
             this.Visible = true;

@@ -51,7 +51,8 @@ namespace Prediktor1
             info.AddValue("Name1", blockName);
         }
         /// <summary>
-        /// Loading constructor: restores the saved fields, takes Form.ActiveForm as a Form1 parent
+        /// Loading constructor: restores the saved fields, takes the stream's context (else Form.ActiveForm) as a Form1
+        /// parent
         /// and recreates the dialog, so the neuron count is not restored from the stream.
         /// </summary>
         public hiddenLayer(System.Runtime.Serialization.SerializationInfo info,
@@ -62,7 +63,7 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            parrent = (Form1)Form.ActiveForm;
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             this.BackColor = Color.White;
             this.Visible = true;
             this.BackgroundImageLayout = ImageLayout.Stretch;

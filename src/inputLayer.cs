@@ -59,7 +59,7 @@ namespace Prediktor1
         }
         /// <summary>
         /// Loading constructor: unlike the pipeline blocks it does not add itself to a canvas or
-        /// block list, and it casts Form.ActiveForm to Form1 rather than NeuralNet.
+        /// block list, and it casts the stream's context (else Form.ActiveForm) to Form1 rather than NeuralNet.
         /// </summary>
         public inputLayer(System.Runtime.Serialization.SerializationInfo info,
             System.Runtime.Serialization.StreamingContext ctxt)
@@ -69,7 +69,7 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            parrent = (Form1)Form.ActiveForm;
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             this.BackColor = Color.White;
             this.Visible = true;
             this.BackgroundImageLayout = ImageLayout.Stretch;

@@ -119,8 +119,8 @@ namespace Prediktor1
             form.Lines = (ArrayList)info.GetValue("flines", typeof(ArrayList));
 
             
-            // As with the other blocks, the owner is whichever form is active while loading.
-            parrent = (Form1)Form.ActiveForm;
+            // As with the other blocks, the owner is the stream's context, else the active form.
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
 
             this.BackColor = Color.White;
             this.Visible = true;

@@ -47,7 +47,7 @@ namespace Prediktor1
         }
         /// <summary>
         /// Loading constructor: restores position, size, sensors, number and name, binds to
-        /// Form.ActiveForm as the parent Form1, and registers the block on its canvas, tooltip,
+        /// the stream's context (else Form.ActiveForm) as the parent Form1, and registers the block on its canvas, tooltip,
         /// block list and tree view.
         /// </summary>
         public normalize(System.Runtime.Serialization.SerializationInfo info,
@@ -58,7 +58,7 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            parrent = (Form1)Form.ActiveForm;
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             this.BackColor = Color.White;
             this.Visible = true;
             this.BackgroundImageLayout = ImageLayout.Stretch;

@@ -51,8 +51,8 @@ namespace Prediktor1
             info.AddValue("Name1", blockName);
         }
         /// <summary>
-        /// Loading constructor: restores the saved fields and takes Form.ActiveForm as a Form1
-        /// parent; it loads the expected images, whereas the designer constructor uses the
+        /// Loading constructor: restores the saved fields and takes the stream's context (else
+        /// Form.ActiveForm) as a Form1 parent; it loads the expected images, whereas the designer constructor uses the
         /// outputLayer ones.
         /// </summary>
         public outputLayer(System.Runtime.Serialization.SerializationInfo info,
@@ -63,7 +63,7 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            parrent = (Form1)Form.ActiveForm;
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             this.BackColor = Color.White;
             this.Visible = true;
             this.BackgroundImageLayout = ImageLayout.Stretch;

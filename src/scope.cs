@@ -59,9 +59,8 @@ namespace Prediktor1
             sensors = (ArrayList)info.GetValue("Sensors1", typeof(ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            // The owner is whichever form is active, so loading only works while the main window
-            // is the active form.
-            parrent = (Form1)Form.ActiveForm;
+            // The owner is the main window handed in as the stream's context, else the active form.
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
 
             this.BackColor = Color.White;
             this.Visible = true;

@@ -67,9 +67,9 @@ namespace Prediktor1
             sensors = (System.Collections.ArrayList)info.GetValue("Sensors1", typeof(System.Collections.ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            // The parent is taken from whichever form is active, so the main form must be active
-            // while a layout loads, because every registration call at the end uses it.
-            parrent = (Form1)Form.ActiveForm;
+            // The parent is the main form handed in as the stream's context, else the active form;
+            // every registration call at the end uses it.
+            parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             //this
             this.BackColor = Color.White;
             this.Visible = true;

@@ -240,7 +240,16 @@ namespace Prediktor1.Classes {
 
         public void Delete_Click(object sender, EventArgs e) {
             try {
-                Line l = getLineByMark((MarkControl)linecmenu.SourceControl, new Point(100, 100));
+                removeLine(getLineByMark((MarkControl)linecmenu.SourceControl, new Point(100, 100)));
+                linecmenu.SourceControl.Dispose();
+                check();
+                if (drawLine) { Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); }
+                Redraw();
+            }
+            catch { }
+        }
+
+        public void removeLine(Line l) {
                 foreach (block b in blocks) {
                     foreach (Sensor s in b.sensors) {
                         if (s.connections.Contains(l.mark1) || s.connections.Contains(l.mark2)) {
@@ -263,12 +272,6 @@ namespace Prediktor1.Classes {
                 Lines.Remove(l);
                 l.mark1.Dispose();
                 l.mark2.Dispose();
-                linecmenu.SourceControl.Dispose();
-                check();
-                if (drawLine) { Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); }
-                Redraw();
-            }
-            catch { }
         }
 
         protected void menuItem3_Click(object sender, EventArgs e) {
@@ -687,9 +690,15 @@ namespace Prediktor1.Classes {
         public void Mark_MouseDown(object sender, MouseEventArgs e) {
             this.SuspendLayout();
             isSelected = false;
-            drawLine = !drawLine;
             _X = e.X;
             _Y = e.Y;
+            foreach (Line l in Lines) {
+                if (l.mark1 == sender || l.mark2 == sender) {//a placed line's mark is dragged, not toggled
+                    isSelected = e.Button == MouseButtons.Left;
+                    return;
+                }
+            }
+            drawLine = !drawLine;
             if (!drawLine) {
                 mark1.Dispose();
                 mark2.Dispose();
@@ -872,10 +881,10 @@ namespace Prediktor1.Classes {
             }
         }
 
-        protected static ArrayList BinaryDeserialize(string path) {
+        protected static ArrayList BinaryDeserialize(string path, object owner = null) {
             ArrayList list = null;
             using (FileStream fs = File.OpenRead(path)) {
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter(null, new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.All, owner));
                 list = (ArrayList)bf.Deserialize(fs);
             }
             return list;

@@ -1,0 +1,91 @@
+/*
+ * Settings dialog of the remove-columns block. The block's check fills listBox1 with the incoming
+ * column names; listBox2 holds the names of the columns to remove. > or a double-click moves the
+ * selected name from listBox1 to listBox2, < or a double-click moves it back.
+ */
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Prediktor1.Forms
+{
+    public class RemoveColumns : BlockForm
+    {
+        delColumn block;
+        public ListBox listBox1 = new ListBox();
+        public ListBox listBox2 = new ListBox();
+        Label label1 = new Label();
+        Label label2 = new Label();
+        Button button1 = new Button();
+        Button button2 = new Button();
+        Button button3 = new Button();
+
+        public RemoveColumns(delColumn _block)
+        {
+            block = _block;
+            this.Text = block.blockName;
+            this.ClientSize = new Size(340, 220);
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.StartPosition = FormStartPosition.CenterParent;
+
+            label1.Text = "Columns";
+            label1.Location = new Point(12, 8);
+            label1.Size = new Size(130, 15);
+            listBox1.Location = new Point(12, 26);
+            listBox1.Size = new Size(130, 150);
+            listBox1.DoubleClick += new EventHandler(button1_Click);
+            button1.Text = ">";
+            button1.Location = new Point(150, 60);
+            button1.Size = new Size(40, 23);
+            button1.Click += new EventHandler(button1_Click);
+            button2.Text = "<";
+            button2.Location = new Point(150, 90);
+            button2.Size = new Size(40, 23);
+            button2.Click += new EventHandler(button2_Click);
+            label2.Text = "Columns to remove";
+            label2.Location = new Point(198, 8);
+            label2.Size = new Size(130, 15);
+            listBox2.Location = new Point(198, 26);
+            listBox2.Size = new Size(130, 150);
+            listBox2.DoubleClick += new EventHandler(button2_Click);
+            button3.Text = "OK";
+            button3.Location = new Point(253, 188);
+            button3.Size = new Size(75, 23);
+            button3.Click += new EventHandler(button3_Click);
+
+            this.Controls.AddRange(new Control[] { label1, listBox1, button1, button2, label2, listBox2, button3 });
+            this.AcceptButton = button3;
+        }
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+            object name = listBox1.SelectedItem;
+            if (name != null)
+            {
+                // Each check adds the names again, so every copy of the name leaves listBox1.
+                while (listBox1.Items.Contains(name))
+                    listBox1.Items.Remove(name);
+                if (!listBox2.Items.Contains(name))
+                    listBox2.Items.Add(name);
+            }
+        }
+
+        private void button2_Click(object sender, EventArgs e)
+        {
+            object name = listBox2.SelectedItem;
+            if (name != null)
+            {
+                listBox2.Items.Remove(name);
+                if (!listBox1.Items.Contains(name))
+                    listBox1.Items.Add(name);
+            }
+        }
+
+        private void button3_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Prediktor1.Classes;
+
+namespace Prediktor1.Tests {
+    /// <summary>
+    /// Builds diagrams the way the main window does: blocks through Form1.addBlock, lines through
+    /// two sensor clicks (an output sensor, then an input sensor).
+    /// </summary>
+    static class Harness {
+        public static Form1 NewForm() {
+            Form1 form = new Form1();
+            form.Show();
+            form.Activate();
+            Application.DoEvents();
+            return form;
+        }
+
+        public static void Connect(DDForm form, block from, block to, int output = 0, int input = 0) {
+            form.b_SensorClick(from, from.sensors.Cast<Sensor>().Where(s => s.Type == nodeType.output).ElementAt(output));
+            form.b_SensorClick(to, to.sensors.Cast<Sensor>().Where(s => s.Type == nodeType.input).ElementAt(input));
+        }
+
+        public static string TempFile(string text, string extension = ".csv") {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+            File.WriteAllText(path, text);
+            return path;
+        }
+    }
+}
