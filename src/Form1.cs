@@ -68,19 +68,8 @@ namespace Prediktor1 {
         /// new number when blockNo is 0.
         /// </summary>
         public block addBlock(Type type, Point location, int blockNo) {
-            History.Push(new object[] { new ArrayList(blocks), new ArrayList(Lines) });
             Size size = (type == typeof(split) || type == typeof(neuralNet)) ? new Size(60, 60) : new Size(60, 40);
-            if (blockNo == 0) {
-                blockNo = getNewId((block)Activator.CreateInstance(type));
-            }
-            block b = (block)Activator.CreateInstance(type, new object[] { new int[] { 1 }, size, location, blockNo, this });
-            b.SensorClick += new block.ClickHandler(b_SensorClick);
-            tt.SetToolTip(b, b.blockName);
-            blocks.Add(b);
-            b.selectActive(b);
-            refreshTreeView();
-            check();
-            return b;
+            return placeBlock(type, location, size, blockNo);
         }
 
         private void runToolStripMenuItem_Click(object sender, EventArgs e) {

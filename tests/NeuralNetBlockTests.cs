@@ -52,6 +52,22 @@ namespace Prediktor1.Tests {
             Assert.Equal("Run finished", form.toolStripStatusLabel1.Text);
         }
 
+        void Reopen() {
+            string path = Path.ChangeExtension(inCsv, ".nsp");
+            form.saveProject(path);
+            form.openProject(path);
+            File.Delete(path);
+        }
+
+        // an opened source has no table until its file is loaded again
+        void ReloadSources() {
+            source[] sources = form.blocks.OfType<source>().ToArray();
+            Assert.True(sources[0].form.LoadFile(inCsv));
+            Assert.True(sources[1].form.LoadFile(outCsv));
+            Assert.True(form.check());
+            sc = form.blocks.OfType<scope>().Single();
+        }
+
         void AssertPredictions(double error) {
             Assert.Equal(new[] { "AutoID", "Neural network output 1" }, sc.objDataTable.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(y.Length, sc.objDataTable.Rows.Count);
@@ -89,15 +105,8 @@ namespace Prediktor1.Tests {
             Assert.All(sc.objDataTable.Rows.Cast<System.Data.DataRow>(), r => Assert.InRange((double)r[1], 0, 1));
 
             // an opened diagram's SOMA block finds its network again
-            string path = Path.ChangeExtension(inCsv, ".nsp");
-            form.saveProject(path);
-            form.openProject(path);
-            File.Delete(path);
-            source[] sources = form.blocks.OfType<source>().ToArray();
-            Assert.True(sources[0].form.LoadFile(inCsv));
-            Assert.True(sources[1].form.LoadFile(outCsv));
-            Assert.True(form.check());
-            sc = form.blocks.OfType<scope>().Single();
+            Reopen();
+            ReloadSources();
             Run();
             Assert.Equal(y.Length, sc.objDataTable.Rows.Count);
         }
@@ -115,10 +124,7 @@ namespace Prediktor1.Tests {
         [Fact]
         public void SavedNetworkOpensWithItsInnerDiagramAndRunsAgain() {
             Build();
-            string path = Path.ChangeExtension(inCsv, ".nsp");
-            form.saveProject(path);
-            form.openProject(path);
-            File.Delete(path);
+            Reopen();
 
             neuralNet loaded = form.blocks.OfType<neuralNet>().Single();
             Assert.NotSame(nn, loaded);
@@ -129,11 +135,7 @@ namespace Prediktor1.Tests {
             loaded.form.Close();
             Assert.False(loaded.form.IsDisposed);
 
-            source[] sources = form.blocks.OfType<source>().ToArray();
-            Assert.True(sources[0].form.LoadFile(inCsv));
-            Assert.True(sources[1].form.LoadFile(outCsv));
-            Assert.True(form.check());
-            sc = form.blocks.OfType<scope>().Single();
+            ReloadSources();
             Run();
             AssertPredictions(0.2);
         }

@@ -80,6 +80,25 @@ namespace Prediktor1.Classes {
         public override TreeView getTree() { return treeView1; }
 
         /// <summary>
+        /// Puts a new block of the given type on the canvas through its editor constructor, with a
+        /// new number when blockNo is 0, and routes its sensor clicks to this form.
+        /// </summary>
+        protected block placeBlock(Type type, Point location, Size size, int blockNo) {
+            History.Push(new object[] { new ArrayList(blocks), new ArrayList(Lines) });
+            if (blockNo == 0) {
+                blockNo = getNewId((block)Activator.CreateInstance(type));
+            }
+            block b = (block)Activator.CreateInstance(type, new object[] { new int[] { 1 }, size, location, blockNo, this });
+            b.SensorClick += new block.ClickHandler(b_SensorClick);
+            tt.SetToolTip(b, b.blockName);
+            blocks.Add(b);
+            b.selectActive(b);
+            refreshTreeView();
+            check();
+            return b;
+        }
+
+        /// <summary>
         /// Puts a block of the given type where a toolbox button is dropped.
         /// </summary>
         protected virtual void dropBlock(Type type, Point location) { }

@@ -60,17 +60,8 @@ namespace Prediktor1.Forms {
         /// routes its sensor clicks to this form.
         /// </summary>
         public block addBlock(Type type, Point location) {
-            History.Push(new object[] { new ArrayList(blocks), new ArrayList(Lines) });
             Size size = type == typeof(outputLayer) ? new Size(60, 60) : new Size(60, 40);
-            int blockNo = getNewId((block)Activator.CreateInstance(type));
-            block b = (block)Activator.CreateInstance(type, new object[] { new int[] { 1 }, size, location, blockNo, this });
-            b.SensorClick += new block.ClickHandler(b_SensorClick);
-            tt.SetToolTip(b, b.blockName);
-            blocks.Add(b);
-            b.selectActive(b);
-            refreshTreeView();
-            check();
-            return b;
+            return placeBlock(type, location, size, 0);
         }
 
         // the block shows this form again, so closing a form shown with Show only hides it
