@@ -66,8 +66,8 @@ namespace Prediktor1
             sensors = (System.Collections.ArrayList)info.GetValue("Sensors1", typeof(System.Collections.ArrayList));
             blockNr = (int)info.GetValue("Number", typeof(int));
             blockName = (string)info.GetValue("Name1", typeof(string));
-            // The parent is the stream's context (else the active form) as Form1; this constructor does not restore
-            // nn (somaTrainingSession finds it), schema or packet.
+            // The parent is the stream's context (else the active form) as Form1; this constructor
+            // does not restore nn (somaTrainingSession finds it), schema or packet.
             parrent = (Form1)(ctxt.Context ?? Form.ActiveForm);
             //this
             this.BackColor = Color.White;

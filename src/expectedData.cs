@@ -139,16 +139,10 @@ namespace Prediktor1.Forms
         protected Label label1 = new Label();
         protected Label label2 = new Label();
         protected Label label3 = new Label();
-        protected Button button1 = new Button();
 
         public expectedDataForm(expectedData b)
+            : base(b.blockName, new Size(260, 140))
         {
-            this.Text = b.blockName;
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.ClientSize = new Size(260, 140);
 
             label1.Text = "Columns:";
             label1.Location = new Point(10, 12);
@@ -180,12 +174,7 @@ namespace Prediktor1.Forms
             numericUpDown3.Maximum = 10000000;
             numericUpDown3.Value = 1000;
 
-            button1.Text = "OK";
-            button1.Location = new Point(175, 105);
-            button1.DialogResult = DialogResult.OK;
-            this.AcceptButton = button1;
-
-            this.Controls.AddRange(new Control[] { label1, numericUpDown1, label2, numericUpDown2, label3, numericUpDown3, button1 });
+            this.Controls.AddRange(new Control[] { label1, numericUpDown1, label2, numericUpDown2, label3, numericUpDown3 });
         }
     }
 }

@@ -16,15 +16,9 @@ namespace Prediktor1.Forms {
         public NumericUpDown numericUpDown4 = new NumericUpDown();
         public NumericUpDown numericUpDown5 = new NumericUpDown();
         public CheckBox checkBox1 = new CheckBox();
-        protected Button button1 = new Button();
 
-        public EvolutionSoma() {
-            this.Text = "Evolution SOMA";
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.ClientSize = new Size(290, 230);
+        public EvolutionSoma()
+            : base("Evolution SOMA", new Size(290, 230)) {
 
             // rows: population size, step along the path, path length, perturbation (PRT), migrations
             NumericUpDown[] spinners = { numericUpDown1, numericUpDown2, numericUpDown3, numericUpDown4, numericUpDown5 };
@@ -54,13 +48,7 @@ namespace Prediktor1.Forms {
             checkBox1.Location = new Point(10, 160);
             checkBox1.AutoSize = true;
 
-            button1.Text = "OK";
-            button1.Location = new Point(205, 195);
-            button1.DialogResult = DialogResult.OK;
-            this.AcceptButton = button1;
-
             this.Controls.Add(checkBox1);
-            this.Controls.Add(button1);
         }
     }
 }

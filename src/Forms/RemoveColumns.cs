@@ -11,25 +11,16 @@ namespace Prediktor1.Forms
 {
     public class RemoveColumns : BlockForm
     {
-        delColumn block;
         public ListBox listBox1 = new ListBox();
         public ListBox listBox2 = new ListBox();
         Label label1 = new Label();
         Label label2 = new Label();
         Button button1 = new Button();
         Button button2 = new Button();
-        Button button3 = new Button();
 
-        public RemoveColumns(delColumn _block)
+        public RemoveColumns(delColumn block)
+            : base(block.blockName, new Size(340, 220))
         {
-            block = _block;
-            this.Text = block.blockName;
-            this.ClientSize = new Size(340, 220);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-
             label1.Text = "Columns";
             label1.Location = new Point(12, 8);
             label1.Size = new Size(130, 15);
@@ -50,13 +41,8 @@ namespace Prediktor1.Forms
             listBox2.Location = new Point(198, 26);
             listBox2.Size = new Size(130, 150);
             listBox2.DoubleClick += new EventHandler(button2_Click);
-            button3.Text = "OK";
-            button3.Location = new Point(253, 188);
-            button3.Size = new Size(75, 23);
-            button3.Click += new EventHandler(button3_Click);
 
-            this.Controls.AddRange(new Control[] { label1, listBox1, button1, button2, label2, listBox2, button3 });
-            this.AcceptButton = button3;
+            this.Controls.AddRange(new Control[] { label1, listBox1, button1, button2, label2, listBox2 });
         }
 
         private void button1_Click(object sender, EventArgs e)
@@ -81,11 +67,6 @@ namespace Prediktor1.Forms
                 if (!listBox1.Items.Contains(name))
                     listBox1.Items.Add(name);
             }
-        }
-
-        private void button3_Click(object sender, EventArgs e)
-        {
-            this.Close();
         }
     }
 }

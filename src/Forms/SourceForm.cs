@@ -16,18 +16,12 @@ namespace Prediktor1.Forms
     {
         source block;
         Button button1 = new Button();
-        Button button2 = new Button();
         Label label1 = new Label();
 
         public SourceForm(source _block)
+            : base(_block.blockName, new Size(320, 90))
         {
             block = _block;
-            this.Text = block.blockName;
-            this.ClientSize = new Size(320, 90);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
 
             button1.Text = "Open file...";
             button1.Location = new Point(12, 12);
@@ -38,15 +32,8 @@ namespace Prediktor1.Forms
             label1.Location = new Point(12, 42);
             label1.Size = new Size(296, 15);
 
-            button2.Text = "OK";
-            button2.Location = new Point(233, 60);
-            button2.Size = new Size(75, 23);
-            button2.Click += new EventHandler(button2_Click);
-
             this.Controls.Add(button1);
             this.Controls.Add(label1);
-            this.Controls.Add(button2);
-            this.AcceptButton = button2;
         }
 
         private void button1_Click(object sender, EventArgs e)
@@ -105,11 +92,6 @@ namespace Prediktor1.Forms
             label1.Text = Path.GetFileName(path) + ": " + table.Rows.Count + " rows, " + columns.Rows.Count + " columns";
             block.parrent.check();
             return true;
-        }
-
-        private void button2_Click(object sender, EventArgs e)
-        {
-            this.Close();
         }
     }
 }

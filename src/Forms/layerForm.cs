@@ -12,15 +12,9 @@ namespace Prediktor1.Forms {
 
         public NumericUpDown numericUpDown1 = new NumericUpDown();
         protected Label label1 = new Label();
-        protected Button button1 = new Button();
 
-        public layerForm(block b) {
-            this.Text = b.blockName;
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.ClientSize = new Size(230, 80);
+        public layerForm(block b)
+            : base(b.blockName, new Size(230, 80)) {
 
             label1.Text = "Neurons in layer:";
             label1.Location = new Point(10, 12);
@@ -33,14 +27,8 @@ namespace Prediktor1.Forms {
             numericUpDown1.Value = 1;
             numericUpDown1.Enabled = false;
 
-            button1.Text = "OK";
-            button1.Location = new Point(145, 45);
-            button1.DialogResult = DialogResult.OK;
-            this.AcceptButton = button1;
-
             this.Controls.Add(label1);
             this.Controls.Add(numericUpDown1);
-            this.Controls.Add(button1);
         }
     }
 }
