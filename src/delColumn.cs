@@ -1,9 +1,9 @@
 /*
  * Removes chosen columns from the table passing through, as a block on the canvas. inputCheck
- * fills the dialog's first list with the upstream schema's COLUMN_NAME values. It then strips the
- * columns named in the second list from that schema and forwards the unchanged row counts.
- * processData later removes the same columns from the data itself, so the second list governs both
- * the check and the run.
+ * refills the dialog's first list with the upstream schema's COLUMN_NAME values not in the second
+ * list. It then strips the columns named in the second list from a copy of that schema and forwards
+ * the unchanged row counts. processData later removes the same columns from a copy of the data, so
+ * the second list governs both the check and the run.
  */
 using System;
 using System.Collections.Generic;
@@ -103,18 +103,20 @@ namespace Prediktor1
             try
             {
                 // Failures while reading COLUMN_NAME, such as a schema lacking that column, are
-                // swallowed and leave the list as it was.
+                // swallowed and leave the list as far as it was filled.
+                form.listBox1.Items.Clear();
                 foreach (DataRow row in s.Rows)
                 {
-                    form.listBox1.Items.Add(row["COLUMN_NAME"]);
+                    if (!form.listBox2.Items.Contains(row["COLUMN_NAME"]))
+                        form.listBox1.Items.Add(row["COLUMN_NAME"]);
                 }
             }
             catch
             {
             }
 
-            // schema refers to the caller's table, so the removals below change that table too.
-            schema = s;
+            // The removals below work on a copy, so the caller's schema keeps its rows.
+            schema = s.Copy();
             if (form.listBox1.Items.Count > 0)
             {
                 // Walking backwards keeps the indices of rows not yet visited valid as rows are
@@ -140,8 +142,9 @@ namespace Prediktor1
         public override bool processData(DataTable data)
         {
 
-            // Columns are removed from the incoming table itself, not from a copy. Columns.Remove
+            // Columns are removed from a copy, so the incoming table keeps them. Columns.Remove
             // throws ArgumentException for a name the table lacks.
+            data = data.Copy();
             foreach (string item in form.listBox2.Items)
             {
                 data.Columns.Remove(item);

@@ -1,12 +1,13 @@
 /*
- * Drops a chosen number of leading rows, identified through the AutoID column, from the table
- * passing through this canvas block. inputCheck tests the count against the upstream row count,
+ * Drops a chosen number of leading rows, picked by position, from the table passing through this
+ * canvas block. inputCheck tests the count against the upstream row count,
  * stores the remaining row count in packet, and propagates the check. processData copies the kept
  * rows into objDataTable and pushes it on. The count is read live from the dialog's numericUpDown1
  * at both steps.
  */
 using System;
 using System.Data;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
@@ -127,10 +128,10 @@ namespace Prediktor1
             // A count of 0, or one not below the row count, passes the table through unchanged.
             if (form.numericUpDown1.Value > 0 & form.numericUpDown1.Value < data.Rows.Count)
             {
-                // Keeps rows whose AutoID exceeds the count, so with AutoID 1 to 100 and a count
-                // of 10, rows 11 to 100 remain. Clone copies only the columns, and ImportRow adds
-                // each kept row.
-                DataRow[] selectedrows = data.Select("AutoID > " + ((int)form.numericUpDown1.Value).ToString());
+                // Keeps the rows after the first count rows, so with 100 rows and a count of 10,
+                // rows 11 to 100 remain. Clone copies only the columns, and ImportRow adds each
+                // kept row.
+                DataRow[] selectedrows = data.Select().Skip((int)form.numericUpDown1.Value).ToArray();
                 objDataTable = data.Clone();
                 foreach (DataRow row in selectedrows)
                 {

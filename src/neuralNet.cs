@@ -157,8 +157,9 @@ namespace Prediktor1
         }
 
         /// <summary>
-        /// Runs on every showing but works only once after loading. It adds each restored inner
-        /// block to the form canvas, routes its sensor clicks to the form, then refreshes the tree
+        /// Runs on every showing but works only once after loading. It hands each restored inner
+        /// block to the form as its parent, adds it to the form canvas, routes its sensor clicks to
+        /// the form, then refreshes the tree
         /// and redraws the lines. Clearing serialized stops a later showing from adding the blocks
         /// again.
         /// </summary>
@@ -168,6 +169,7 @@ namespace Prediktor1
             {
                 foreach(block b in form.blocks)
                 {
+                    b.parrent = form;
                     form.image.Controls.Add(b);
                     b.SensorClick += new block.ClickHandler(form.b_SensorClick);
                     b.Invalidate();
@@ -534,6 +536,8 @@ namespace Prediktor1
                     #endregion Evolution Soma & new DataTable
 
                     #region GUI
+                    // The tab page is emptied of the previous run's network first.
+                    form.tabControl1.TabPages[1].Controls.Clear();
                     // Each neuron's graphic and its incoming wires go onto the second tab page.
                     // nWire walks n.m_wires in step with the entries of n.m_input and restarts at
                     // 0 for each neuron.

@@ -1,13 +1,14 @@
 /*
  * Splits a table in two by row position, as a block on the canvas. During the checking pass,
  * inputCheck limits the split count to the upstream row count, stores the expected row counts in
- * packet and packet1, and propagates the check. processData then selects rows by their AutoID
- * column and pushes both tables together. The second constructor rebuilds a block from a saved
+ * packet and packet1, and propagates the check. processData then selects rows by their position
+ * and pushes both tables together. The second constructor rebuilds a block from a saved
  * layout and registers it with the main form.
  */
 using System;
 using System.Drawing;
 using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
 
@@ -158,15 +159,15 @@ namespace Prediktor1
             // new tables with no columns and no rows.
             if (form.numericUpDown1.Value > 0 & form.numericUpDown1.Value < data.Rows.Count)
             {
-                // With AutoID values 1 to 100 and a count of 30, output1 receives rows 31 to 100
-                // and output2 receives rows 1 to 30.
-                DataRow[] selectedrows = data.Select("AutoID > " + ((int)form.numericUpDown1.Value).ToString());
+                // With 100 rows and a count of 30, output1 receives rows 31 to 100 and output2
+                // receives rows 1 to 30.
+                DataRow[] selectedrows = data.Select().Skip((int)form.numericUpDown1.Value).ToArray();
                 output1 = data.Clone();
                 foreach (DataRow row in selectedrows)
                 {
                     output1.ImportRow(row);
                 }
-                selectedrows = data.Select("AutoID <= " + ((int)form.numericUpDown1.Value).ToString());
+                selectedrows = data.Select().Take((int)form.numericUpDown1.Value).ToArray();
                 output2 = data.Clone();
                 foreach (DataRow row in selectedrows)
                 {

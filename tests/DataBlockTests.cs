@@ -30,7 +30,7 @@ namespace Prediktor1.Tests {
             return (T)form.addBlock(typeof(T), new Point(20 + 80 * form.blocks.Count, 20), 0);
         }
 
-        scope Chain(source from, block middle) {
+        scope Chain(block from, block middle) {
             scope sc = Add<scope>();
             Harness.Connect(form, from, middle);
             Harness.Connect(form, middle, sc);
@@ -141,13 +141,41 @@ namespace Prediktor1.Tests {
         }
 
         [Fact]
-        public void RemoveColumnsDropsTheChosenColumn() {
+        public void DeleteFirstAndSplitCountRowsByPositionAfterADeleteFirst() {
+            DeleteFirst first = Add<DeleteFirst>(), second = Add<DeleteFirst>();
+            first.form.numericUpDown1.Value = 2;
+            second.form.numericUpDown1.Value = 3;
+            Harness.Connect(form, src, first);
+            scope sc = Chain(first, second);
+            source src2 = Add<source>();
+            Assert.True(src2.form.LoadFile(csv));
+            DeleteFirst third = Add<DeleteFirst>();
+            third.form.numericUpDown1.Value = 2;
+            split sp = Add<split>();
+            sp.form.numericUpDown1.Value = 3;
+            scope top = Add<scope>(), bottom = Add<scope>();
+            Harness.Connect(form, src2, third);
+            Harness.Connect(form, third, sp);
+            Harness.Connect(form, sp, top, 0);
+            Harness.Connect(form, sp, bottom, 1);
+            CheckAndRun();
+            Assert.Equal(new double[] { 6, 7, 8, 9, 10 }, Column(sc.objDataTable, "x"));
+            Assert.Equal(new double[] { 3, 4, 5 }, Column(top.objDataTable, "x"));
+            Assert.Equal(new double[] { 6, 7, 8, 9, 10 }, Column(bottom.objDataTable, "x"));
+        }
+
+        [Fact]
+        public void RemoveColumnsDropsTheChosenColumnOnEveryRunAndLeavesTheSource() {
             delColumn d = Add<delColumn>();
             scope sc = Chain(src, d);
             Assert.Contains("y", d.form.listBox1.Items.Cast<object>());
             d.form.listBox2.Items.Add("y");
-            CheckAndRun();
-            Assert.Equal(new[] { "AutoID", "x" }, sc.objDataTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            for (int run = 0; run < 2; run++) {
+                CheckAndRun();
+                Assert.Equal(new[] { "AutoID", "x" }, sc.objDataTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            }
+            Assert.Equal(new object[] { "x" }, d.form.listBox1.Items.Cast<object>());
+            Assert.Equal(new[] { "AutoID", "x", "y" }, src.objDataTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         }
 
         [Fact]

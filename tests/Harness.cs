@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Prediktor1.Classes;
 
@@ -21,6 +23,14 @@ namespace Prediktor1.Tests {
         public static void Connect(DDForm form, block from, block to, int output = 0, int input = 0) {
             form.b_SensorClick(from, from.sensors.Cast<Sensor>().Where(s => s.Type == nodeType.output).ElementAt(output));
             form.b_SensorClick(to, to.sensors.Cast<Sensor>().Where(s => s.Type == nodeType.input).ElementAt(input));
+        }
+
+        // Presses the left button at from, moves the mouse by offset and releases it, through the control's own mouse events.
+        public static void Drag(Control control, Point from, Size offset) {
+            foreach (object[] step in new[] { new object[] { "OnMouseDown", from }, new object[] { "OnMouseMove", from + offset }, new object[] { "OnMouseUp", from + offset } }) {
+                Point p = (Point)step[1];
+                typeof(Control).GetMethod((string)step[0], BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
+            }
         }
 
         public static string TempFile(string text, string extension = ".csv") {

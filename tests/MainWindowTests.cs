@@ -113,6 +113,15 @@ namespace Prediktor1.Tests {
         }
 
         [Fact]
+        public void DraggingALinesEndMarkMovesIt() {
+            SourceToScope();
+            MarkControl end = ((Line)form.Lines[0]).mark2;
+            Point was = end.Location;
+            Harness.Drag(end, new Point(2, 2), new Size(20, 10));
+            Assert.Equal(was + new Size(20, 10), end.Location);
+        }
+
+        [Fact]
         public void DeletingALineFromItsMenuFreesTheSensors() {
             SourceToScope();
             Line l = (Line)form.Lines[0];

@@ -89,7 +89,20 @@ namespace Prediktor1.Tests {
             Run();
             Assert.Equal(new[] { 2, 3, 1 }, Enumerable.Range(0, nn.net.m_layers.Count).Select(i => nn.net.m_layers[i].Count));
             AssertPredictions((double)expected.form.numericUpDown2.Value);
-            Assert.NotEmpty(nn.form.tabControl1.TabPages[1].Controls);
+            Control.ControlCollection tab = nn.form.tabControl1.TabPages[1].Controls;
+            int shown = tab.Count;
+            Assert.NotEmpty(tab);
+
+            // a second run with other expected data replaces the network on the tab
+            string other = Harness.TempFile("y\n1\n0\n0\n0\n");
+            Assert.True(form.blocks.OfType<source>().ElementAt(1).form.LoadFile(other));
+            File.Delete(other);
+            Assert.True(form.check());
+            Run();
+            Assert.Equal(shown, tab.Count);
+            NeuralNetworkT.Neuron output = nn.net.OutputLayer.Cast<NeuralNetworkT.Neuron>().Single();
+            Assert.Contains(output.m_graphicRepresentation, tab.Cast<Control>());
+            Assert.Equal((int)(output.Output * 100), tab.OfType<ProgressBar>().Single().Value);
         }
 
         [Fact]
@@ -132,6 +145,10 @@ namespace Prediktor1.Tests {
             Assert.Equal(3, loaded.form.Lines.Count);
             loaded.form.Show();
             Assert.All(loaded.form.blocks.Cast<block>(), b => Assert.Same(loaded.form.image, b.Parent));
+            block hidden = (block)loaded.form.blocks[1];
+            Point was = hidden.Location;
+            Harness.Drag(hidden, new Point(hidden.Width / 2, hidden.Height / 2), new Size(20, 10));
+            Assert.Equal(was + new Size(20, 10), hidden.Location);
             loaded.form.Close();
             Assert.False(loaded.form.IsDisposed);
 

@@ -42,6 +42,8 @@ namespace Prediktor1.Classes {
 
             this.image.Location = new Point(0, 0);
             this.image.Size = new Size(1000, 800);
+            this.bmpBack = new Bitmap(this.image.Width, this.image.Height);
+            Graphics.FromImage(this.bmpBack).Clear(FillColor);
             this.panel1.AutoScroll = true;
             this.panel1.Dock = DockStyle.Fill;
             this.panel1.Controls.Add(this.image);

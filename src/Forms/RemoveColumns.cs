@@ -1,6 +1,6 @@
 /*
- * Settings dialog of the remove-columns block. The block's check fills listBox1 with the incoming
- * column names; listBox2 holds the names of the columns to remove. > or a double-click moves the
+ * Settings dialog of the remove-columns block. Each check of the block refills listBox1 with the
+ * incoming column names not in listBox2, which holds the names of the columns to remove. > or a double-click moves the
  * selected name from listBox1 to listBox2, < or a double-click moves it back.
  */
 using System;
@@ -50,9 +50,7 @@ namespace Prediktor1.Forms
             object name = listBox1.SelectedItem;
             if (name != null)
             {
-                // Each check adds the names again, so every copy of the name leaves listBox1.
-                while (listBox1.Items.Contains(name))
-                    listBox1.Items.Remove(name);
+                listBox1.Items.Remove(name);
                 if (!listBox2.Items.Contains(name))
                     listBox2.Items.Add(name);
             }
