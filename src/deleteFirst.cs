@@ -1,9 +1,9 @@
 /*
  * Drops a chosen number of leading rows, picked by position, from the table passing through this
- * canvas block. inputCheck tests the count against the upstream row count,
- * stores the remaining row count in packet, and propagates the check. processData copies the kept
- * rows into objDataTable and pushes it on. The count is read live from the dialog's numericUpDown1
- * at both steps.
+ * canvas block. inputCheck tests the count against the upstream row count, stores the remaining
+ * row count in packet, and propagates the check. processData copies the kept rows into
+ * objDataTable and pushes it on. The count is read live from the dialog's numericUpDown1 at both
+ * steps.
  */
 using System;
 using System.Data;

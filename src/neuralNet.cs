@@ -159,9 +159,8 @@ namespace Prediktor1
         /// <summary>
         /// Runs on every showing but works only once after loading. It hands each restored inner
         /// block to the form as its parent, adds it to the form canvas, routes its sensor clicks to
-        /// the form, then refreshes the tree
-        /// and redraws the lines. Clearing serialized stops a later showing from adding the blocks
-        /// again.
+        /// the form, then refreshes the tree and redraws the lines. Clearing serialized stops a later
+        /// showing from adding the blocks again.
         /// </summary>
         void form_Shown(object sender, EventArgs e)
         {

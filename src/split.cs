@@ -2,8 +2,8 @@
  * Splits a table in two by row position, as a block on the canvas. During the checking pass,
  * inputCheck limits the split count to the upstream row count, stores the expected row counts in
  * packet and packet1, and propagates the check. processData then selects rows by their position
- * and pushes both tables together. The second constructor rebuilds a block from a saved
- * layout and registers it with the main form.
+ * and pushes both tables together. The second constructor rebuilds a block from a saved layout and
+ * registers it with the main form.
  */
 using System;
 using System.Drawing;

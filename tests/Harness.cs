@@ -27,10 +27,13 @@ namespace Prediktor1.Tests {
 
         // Presses the left button at from, moves the mouse by offset and releases it, through the control's own mouse events.
         public static void Drag(Control control, Point from, Size offset) {
-            foreach (object[] step in new[] { new object[] { "OnMouseDown", from }, new object[] { "OnMouseMove", from + offset }, new object[] { "OnMouseUp", from + offset } }) {
-                Point p = (Point)step[1];
-                typeof(Control).GetMethod((string)step[0], BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
-            }
+            Raise(control, "OnMouseDown", from);
+            Raise(control, "OnMouseMove", from + offset);
+            Raise(control, "OnMouseUp", from + offset);
+        }
+
+        static void Raise(Control control, string method, Point p) {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
         }
 
         public static string TempFile(string text, string extension = ".csv") {

@@ -1,7 +1,8 @@
 /*
  * Settings dialog of the remove-columns block. Each check of the block refills listBox1 with the
- * incoming column names not in listBox2, which holds the names of the columns to remove. > or a double-click moves the
- * selected name from listBox1 to listBox2, < or a double-click moves it back.
+ * incoming column names not in listBox2, which holds the names of the columns to remove. > or a
+ * double-click moves the selected name from listBox1 to listBox2, < or a double-click moves it
+ * back.
  */
 using System;
 using System.Drawing;
