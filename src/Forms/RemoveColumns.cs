@@ -52,8 +52,7 @@ namespace Prediktor1.Forms
             if (name != null)
             {
                 listBox1.Items.Remove(name);
-                if (!listBox2.Items.Contains(name))
-                    listBox2.Items.Add(name);
+                listBox2.Items.Add(name);
             }
         }
 
@@ -63,8 +62,7 @@ namespace Prediktor1.Forms
             if (name != null)
             {
                 listBox2.Items.Remove(name);
-                if (!listBox1.Items.Contains(name))
-                    listBox1.Items.Add(name);
+                listBox1.Items.Add(name);
             }
         }
     }
