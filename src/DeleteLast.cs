@@ -56,12 +56,13 @@ namespace Prediktor1
             info.AddValue("Sensors1", sensors);
             info.AddValue("Number", blockNr);
             info.AddValue("Name1", blockName);
+            info.AddValue("Value1", form.numericUpDown1.Value);
         }
         /// <summary>
         /// Loading constructor: restores what GetObjectData wrote and casts the stream's context
         /// (else Form.ActiveForm) to Form1. It then rewires handlers and
         /// adds the block to the parent's canvas, tooltip, block list and tree view. The spinner
-        /// value is not among the saved values.
+        /// value is among the saved values.
         /// </summary>
         public DeleteLast(System.Runtime.Serialization.SerializationInfo info,
             System.Runtime.Serialization.StreamingContext ctxt)
@@ -90,6 +91,9 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new DeleteLastForm(this);
+            // A diagram saved before the setting was stored keeps the default.
+            foreach (System.Runtime.Serialization.SerializationEntry entry in info)
+                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
             parrent.image.Controls.Add(this);
             SensorClick += new ClickHandler(parrent.b_SensorClick);
             parrent.tt.SetToolTip(this, blockName);
@@ -106,7 +110,8 @@ namespace Prediktor1
             // on this block; then the dialog opens modally.
             if (parrent.drawLine)
                 parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
 
         // data input validation

@@ -50,7 +50,7 @@ namespace Prediktor1
         public override void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
 
-            info.AddValue(this.GetType().ToString(), this, typeof(expectedData));
+            info.AddValue(this.GetType().ToString(), this, typeof(EvolutionSomaBlock));
             info.AddValue("Location1", this.Location);
             info.AddValue("Size1", this.Size);
             info.AddValue("Sensors1", sensors);
@@ -101,7 +101,8 @@ namespace Prediktor1
                     MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                     parrent.Mark_MouseDown(this, p);
             }
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
         #endregion
 

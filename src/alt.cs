@@ -49,12 +49,13 @@ namespace Prediktor1
             info.AddValue("Sensors1", sensors);
             info.AddValue("Number", blockNr);
             info.AddValue("Name1", blockName);
+            info.AddValue("Value1", form.numericUpDown1.Value);
         }
         /// <summary>
         /// Loading constructor: the main Form1 window (the stream's context, else Form.ActiveForm)
         /// must be the owner, since the block adds
-        /// itself to that form's canvas, block list and tree view. The step is not restored from
-        /// the stream.
+        /// itself to that form's canvas, block list and tree view. The step is restored from the
+        /// stream.
         /// </summary>
         public alt(System.Runtime.Serialization.SerializationInfo info,
             System.Runtime.Serialization.StreamingContext ctxt)
@@ -83,6 +84,9 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new AlternateForm(this);
+            // A diagram saved before the setting was stored keeps the default.
+            foreach (System.Runtime.Serialization.SerializationEntry entry in info)
+                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
             parrent.image.Controls.Add(this);
             SensorClick += new ClickHandler(parrent.b_SensorClick);
             parrent.tt.SetToolTip(this, blockName);
@@ -102,7 +106,8 @@ namespace Prediktor1
         {
             if (parrent.drawLine)
                 parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
 
         public override bool inputCheck(int[] data, DataTable schema, block sender)
@@ -114,9 +119,9 @@ namespace Prediktor1
             {
                 this.schema = schema;
 
-                // The forwarded count is rows divided by the step, rounded down: 100 rows with
-                // step 3 gives 33.
-                packet = new int[1] { (int)Math.Floor((decimal)data[0] / (form.numericUpDown1.Value)) };
+                // The forwarded count is rows divided by the step, rounded up as processData keeps
+                // them: 100 rows with step 3 gives 34.
+                packet = new int[1] { (int)Math.Ceiling((decimal)data[0] / (form.numericUpDown1.Value)) };
                 return propageteToOutputForCheck();
             }
             else return false;

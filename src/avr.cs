@@ -42,7 +42,7 @@ namespace Prediktor1
         public override void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
 
-            // The block is stored under its type name with five named values, and the
+            // The block is stored under its type name with six named values, and the
             // deserializing constructor reads back only the named ones.
             info.AddValue(this.GetType().ToString(), this, typeof(avr));
             info.AddValue("Location1", this.Location);
@@ -50,6 +50,7 @@ namespace Prediktor1
             info.AddValue("Sensors1", sensors);
             info.AddValue("Number", blockNr);
             info.AddValue("Name1", blockName);
+            info.AddValue("Value1", form.numericUpDown1.Value);
 
         }
 
@@ -81,6 +82,9 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new Forms.AverageForm(this);
+            // A diagram saved before the setting was stored keeps the default.
+            foreach (SerializationEntry entry in info)
+                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
 
             parrent.image.Controls.Add(this);
             SensorClick += new block.ClickHandler(parrent.b_SensorClick);
@@ -101,7 +105,8 @@ namespace Prediktor1
                     MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                     parrent.Mark_MouseDown(this, p);
             }
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
         #endregion
         public override bool inputCheck(int[] data, DataTable schema, block sender)
@@ -154,7 +159,7 @@ namespace Prediktor1
                                 // AVG only works on numeric columns; when Compute throws, for
                                 // instance on a text column, the group's first value for that
                                 // column is copied instead.
-                                newrow[col1.ColumnName] = blockdata.Compute("AVG(" + col1.ColumnName + ")", "");
+                                newrow[col1.ColumnName] = blockdata.Compute("AVG([" + col1.ColumnName + "])", "");
                             }
                             catch
                             {

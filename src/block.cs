@@ -311,7 +311,8 @@ namespace Prediktor1
                             blokZaNePreverit = b;
                             if (!propagate) break;
                         }
-                        //connections for second output!
+                        //connections for second output, only while the first output's blocks accepted!
+                        if (propagate)
                         foreach (block b in outputs[1].ConnectedWith)
                         {
                             // Blocks on the second output sensor get packet1 instead of packet,
@@ -462,6 +463,9 @@ namespace Prediktor1
                                 return b.processData(data2) && rez;
 
                             }
+                            // No block on s1 takes data2, so the sensors are not paired the other
+                            // way round.
+                            return false;
                         }
                     
                     }
@@ -653,7 +657,8 @@ namespace Prediktor1
             {
                 this.copy();
             }
-            if (e.Control && e.KeyCode == Keys.V)
+            // Nothing is pasted until a block is copied.
+            if (e.Control && e.KeyCode == Keys.V && parrent.inbox != null)
             {
                 this.paste();
                 
@@ -761,13 +766,15 @@ namespace Prediktor1
          
             foreach (Sensor s in this.sensors)
             {
-               e.Graphics.FillRectangle(new SolidBrush(s.color), s.SensorArea);
+               using (SolidBrush brush = new SolidBrush(s.color))
+                   e.Graphics.FillRectangle(brush, s.SensorArea);
   
    
             }
             if (this.selected)
             {
-                e.Graphics.FillRectangle(new SolidBrush(this.selectionMark.color), this.selectionMark.SelectionMarkArea);
+                using (SolidBrush brush = new SolidBrush(this.selectionMark.color))
+                    e.Graphics.FillRectangle(brush, this.selectionMark.SelectionMarkArea);
             }
         
         }
@@ -922,10 +929,9 @@ namespace Prediktor1
                         if (bb.selected)
                         {
                             Point pp = Point.Add(bb.Location, Size.Subtract(l, this.loc));
-                            // A block moves only if its new top-left stays strictly inside the
-                            // canvas; this block's size is used in the bound test for every
-                            // selected block.
-                            if (pp.X > 0 && pp.Y > 0 && pp.X + this.Width < parrent.image.Width && pp.Y + this.Height < parrent.image.Height)
+                            // A block moves only if it stays strictly inside the canvas, tested
+                            // with its own size.
+                            if (pp.X > 0 && pp.Y > 0 && pp.X + bb.Width < parrent.image.Width && pp.Y + bb.Height < parrent.image.Height)
                             {
                                 bb.Location = pp;
                                 foreach (Sensor s in bb.sensors)

@@ -95,7 +95,8 @@ namespace Prediktor1
                     MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                     parrent.Mark_MouseDown(this, p);
             }
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
         #endregion
         public override bool inputCheck(int[] data, DataTable s, block sender)

@@ -41,7 +41,7 @@ namespace Prediktor1
         public override void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
 
-            // The block is stored under its type name with five named values, and the
+            // The block is stored under its type name with six named values, and the
             // deserializing constructor reads back only the named ones.
             info.AddValue(this.GetType().ToString(), this, typeof(DeleteFirst    ));
             info.AddValue("Location1", this.Location);
@@ -49,6 +49,7 @@ namespace Prediktor1
             info.AddValue("Sensors1", sensors);
             info.AddValue("Number", blockNr);
             info.AddValue("Name1", blockName);
+            info.AddValue("Value1", form.numericUpDown1.Value);
 
         }
 
@@ -80,6 +81,9 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new Forms.DeleteFirstForm(this);
+            // A diagram saved before the setting was stored keeps the default.
+            foreach (SerializationEntry entry in info)
+                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
 
             parrent.image.Controls.Add(this);
             SensorClick += new block.ClickHandler(parrent.b_SensorClick);
@@ -100,7 +104,8 @@ namespace Prediktor1
                     MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                     parrent.Mark_MouseDown(this, p);
             }
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
       
         #endregion

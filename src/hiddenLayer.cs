@@ -49,11 +49,12 @@ namespace Prediktor1
             info.AddValue("Sensors1", sensors);
             info.AddValue("Number", blockNr);
             info.AddValue("Name1", blockName);
+            info.AddValue("Value1", form.numericUpDown1.Value);
         }
         /// <summary>
         /// Loading constructor: restores the saved fields, takes the stream's context (else Form.ActiveForm) as a Form1
         /// parent
-        /// and recreates the dialog, so the neuron count is not restored from the stream.
+        /// and recreates the dialog with the neuron count restored from the stream.
         /// </summary>
         public hiddenLayer(System.Runtime.Serialization.SerializationInfo info,
             System.Runtime.Serialization.StreamingContext ctxt)
@@ -82,6 +83,9 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new layerForm(this);
+            // A diagram saved before the setting was stored keeps the default.
+            foreach (System.Runtime.Serialization.SerializationEntry entry in info)
+                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
         }
 
         public override void openForm()
@@ -93,7 +97,8 @@ namespace Prediktor1
         {
             if (parrent.drawLine)
                 parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
 
         /// <summary>

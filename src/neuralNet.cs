@@ -190,7 +190,8 @@ namespace Prediktor1
             // The main window's check runs both before the dialog and after it, so it also sees
             // any edits made in the form.
             parrent.check();
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
             parrent.check();
         }
         /// <summary>
@@ -535,8 +536,16 @@ namespace Prediktor1
                     #endregion Evolution Soma & new DataTable
 
                     #region GUI
-                    // The tab page is emptied of the previous run's network first.
+                    // The tab page is emptied of the previous run's network first, whose labels,
+                    // wires and bars are then disposed with the labels' fonts.
+                    Control[] previous = form.tabControl1.TabPages[1].Controls.Cast<Control>().ToArray();
                     form.tabControl1.TabPages[1].Controls.Clear();
+                    foreach (Control old in previous)
+                    {
+                        Font font = old is Label ? old.Font : null;
+                        old.Dispose();
+                        if (font != null) font.Dispose();
+                    }
                     // Each neuron's graphic and its incoming wires go onto the second tab page.
                     // nWire walks n.m_wires in step with the entries of n.m_input and restarts at
                     // 0 for each neuron.

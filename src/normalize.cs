@@ -114,20 +114,20 @@ namespace Prediktor1
                 {
                     // Compute returns the aggregate boxed; the cast to double requires every
                     // non-AutoID column to hold doubles.
-                    element = (double)data.Compute("Min(" + dc.ColumnName + ")", string.Empty);
+                    element = (double)data.Compute("Min([" + dc.ColumnName + "])", string.Empty);
                     if (element < min)
                         min = element;
-                    element = (double)data.Compute("Max(" + dc.ColumnName + ")", string.Empty);
+                    element = (double)data.Compute("Max([" + dc.ColumnName + "])", string.Empty);
                     if (element > max)
                         max = element;
                 }
             }
 
             //normalize data and create new datatable
-            DataTable tbl = data.Clone();
             // Moves AutoID to index 0 of the source rows, so the loop starting at index 1 covers
-            // only the data columns.
+            // only the data columns; the new table is cloned after it, in the same order.
             data.Columns["AutoID"].SetOrdinal(0);
+            DataTable tbl = data.Clone();
             int it=1;
             foreach (DataRow dr in data.Rows)
             {

@@ -52,8 +52,8 @@ namespace Prediktor1
         }
         /// <summary>
         /// Loading constructor: restores the saved fields and takes the stream's context (else
-        /// Form.ActiveForm) as a Form1 parent; it loads the expected images, whereas the designer constructor uses the
-        /// outputLayer ones.
+        /// Form.ActiveForm) as a Form1 parent; it loads the outputLayer images, as the designer
+        /// constructor does.
         /// </summary>
         public outputLayer(System.Runtime.Serialization.SerializationInfo info,
             System.Runtime.Serialization.StreamingContext ctxt)
@@ -76,8 +76,8 @@ namespace Prediktor1
 
             selectionMark = new SelectionMark(new Rectangle(new Point(this.Width - 5, this.Height - 5), new Size(5, 5)), Color.Black);
             image = new Bitmap[2];
-            image[0] = Prediktor1.Properties.Resources.expected;
-            image[1] = Prediktor1.Properties.Resources.expected1;
+            image[0] = Prediktor1.Properties.Resources.outputLayer;
+            image[1] = Prediktor1.Properties.Resources.outputLayer1;
             setImage();
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
@@ -93,7 +93,8 @@ namespace Prediktor1
         {
             if (parrent.drawLine)
                 parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
         public override bool inputCheck(int[] data, DataTable schema, block sender)
         {
@@ -130,14 +131,15 @@ namespace Prediktor1
 
         /// <summary>
         /// Returns the result from the first sensor whose first connection is an expectedData
-        /// block; if neither qualifies, the array comes back as received, so [5, 8] stays [5, 8].
+        /// block; if neither qualifies, an unconnected one included, the array comes back as
+        /// received, so [5, 8] stays [5, 8].
         /// </summary>
         public override int[] getLayerSchema(int[] schema)
         {
             int[] result;
             foreach (Sensor s1 in sensors)
             {
-                if (s1.ConnectedWith[0].GetType().Equals(typeof(expectedData)))
+                if (s1.ConnectedWith.Count > 0 && s1.ConnectedWith[0].GetType().Equals(typeof(expectedData)))
                 {
                     result = ((block)s1.ConnectedWith[0]).getLayerSchema(schema);
                     return result;

@@ -46,14 +46,15 @@ namespace Prediktor1
         public override void GetObjectData(SerializationInfo info, StreamingContext ctxt)
         {
 
-            // The block is stored under its type name along with five named values; the
-            // deserializing constructor reads back only the five named ones.
+            // The block is stored under its type name along with six named values; the
+            // deserializing constructor reads back only the six named ones.
             info.AddValue(this.GetType().ToString(), this, typeof(split));
             info.AddValue("Location1", this.Location);
             info.AddValue("Size1", this.Size);
             info.AddValue("Sensors1", sensors);
             info.AddValue("Number", blockNr);
             info.AddValue("Name1", blockName);
+            info.AddValue("Value1", form.numericUpDown1.Value);
 
         }
 
@@ -89,6 +90,9 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new Forms.SplitForm(this);
+            // A diagram saved before the setting was stored keeps the default.
+            foreach (SerializationEntry entry in info)
+                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
 
             parrent.image.Controls.Add(this);
             SensorClick += new block.ClickHandler(parrent.b_SensorClick);
@@ -121,18 +125,19 @@ namespace Prediktor1
             {
                 form.label2.Text = "Row count : Please insert valid input first!";
             }
-            form.ShowDialog();
+            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
+            else form.ShowDialog();
         }
         #endregion
         /// <summary>
         /// Example: with data[0] = 100 the maximum becomes 99; a count of 30 gives packet = {30,
-        /// 100} and packet1 = {70, 100}, while a count of 99 fails the check.
+        /// 100} and packet1 = {70, 100}, and a count of 99 gives {99, 100} and {1, 100}.
         /// </summary>
         public override bool inputCheck(int[] data, DataTable schema, block sender)
         {
             //patikrina ar įvestas skırimo taškas neviršija išvedamo iš padavimo bloko matricos dydžio
             form.numericUpDown1.Maximum = data[0] - 1;
-            if (form.numericUpDown1.Value < data[0] - 1)
+            if (form.numericUpDown1.Value <= data[0] - 1)
             {
                 this.schema = schema;
                 packet = new int[2];

@@ -48,26 +48,6 @@ namespace Prediktor1.Tests {
             return t.Rows.Cast<DataRow>().Select(r => Convert.ToDouble(r[name])).ToArray();
         }
 
-        // Closes the message box the action shows; returns the action's result and the count shown.
-        static bool Dismissing(Func<bool> action, out int shown) {
-            int count = 0;
-            Timer t = new Timer { Interval = 100 };
-            t.Tick += delegate {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) {
-                    count++;
-                    f.Close();
-                }
-            };
-            t.Start();
-            try {
-                return action();
-            }
-            finally {
-                t.Dispose();
-                shown = count;
-            }
-        }
-
         [Fact]
         public void SourceLoadsHeaderColumnsAfterAutoIdAndRejectsBadFiles() {
             Assert.Equal(new[] { "AutoID", "x", "y" }, src.objDataTable.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
@@ -82,7 +62,7 @@ namespace Prediktor1.Tests {
             Assert.Equal(1000.0, other.objDataTable.Rows[0]["b"]);
             foreach (string path in new[] { bad, semicolon + ".missing" }) {
                 int shown;
-                Assert.False(Dismissing(() => other.form.LoadFile(path), out shown));
+                Assert.False(Harness.Dismissing(() => other.form.LoadFile(path), out shown));
                 Assert.Equal(1, shown);
             }
             Assert.Equal(new[] { 1 }, other.packet);
@@ -97,6 +77,7 @@ namespace Prediktor1.Tests {
             scope sc = Chain(src, a);
             CheckAndRun();
             Assert.Equal(new double[] { 1, 4, 7, 10 }, Column(sc.objDataTable, "x"));
+            Assert.Equal(a.packet[0], sc.objDataTable.Rows.Count);
         }
 
         [Fact]
@@ -180,11 +161,49 @@ namespace Prediktor1.Tests {
 
         [Fact]
         public void NormalizeScalesAllDataColumnsTogetherIntoZeroToOne() {
-            scope sc = Chain(src, Add<normalize>());
+            normalize n = Add<normalize>();
+            scope sc = Chain(src, n);
             CheckAndRun();
             Assert.Equal(0.0, Column(sc.objDataTable, "x")[0]);
             Assert.Equal(1.0, Column(sc.objDataTable, "y")[9]);
             Assert.Equal(9.0 / 99, Column(sc.objDataTable, "y")[0], 12);
+
+            // a table whose AutoID is not its first column
+            DataTable moved = src.objDataTable.Copy();
+            moved.Columns["AutoID"].SetOrdinal(2);
+            Assert.True(n.processData(moved));
+            Assert.Equal(Enumerable.Range(1, 10).Select(i => (double)i), Column(sc.objDataTable, "AutoID"));
+            Assert.Equal(1.0, Column(sc.objDataTable, "y")[9]);
+        }
+
+        [Fact]
+        public void AverageAndNormalizeComputeColumnsWhoseNamesHaveSpaces() {
+            string spaced = Harness.TempFile("first x,y\n1,10\n2,20\n3,30\n4,40\n5,50\n");
+            Assert.True(src.form.LoadFile(spaced));
+            File.Delete(spaced);
+            avr a = Add<avr>();
+            a.form.numericUpDown1.Value = 2;
+            normalize n = Add<normalize>();
+            Harness.Connect(form, src, a);
+            scope sc = Chain(a, n);
+            CheckAndRun();
+            // averaged to 1.5, 3.5 and 15, 35, then scaled by (v - 1.5) / 33.5
+            Assert.Equal(new[] { 0, 2 / 33.5 }, Column(sc.objDataTable, "first x"));
+            Assert.Equal(new[] { 13.5 / 33.5, 1 }, Column(sc.objDataTable, "y"));
+        }
+
+        [Fact]
+        public void CheckFailsASplitWhoseFirstOutputRejectsThoughTheSecondAccepts() {
+            split sp = Add<split>();
+            sp.form.numericUpDown1.Value = 3;
+            alt a = Add<alt>();
+            a.form.numericUpDown1.Value = 2;
+            Harness.Connect(form, src, sp);
+            Harness.Connect(form, sp, a, 0);
+            Harness.Connect(form, sp, Add<scope>(), 1);
+            Assert.False(form.check());
+            Assert.Contains("Alternate 1 - has unsatisfactory input!", form.tbLog.Text);
+            Assert.False(sp.isOk);
         }
 
         [Fact]

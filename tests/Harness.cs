@@ -33,7 +33,32 @@ namespace Prediktor1.Tests {
         }
 
         static void Raise(Control control, string method, Point p) {
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
+            Raise(control, method, new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+        }
+
+        // Raises one of the control's own events, such as OnDoubleClick or OnPreviewKeyDown.
+        public static void Raise(Control control, string method, EventArgs e) {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        // Closes the message boxes the action shows; returns the action's result and the count shown.
+        public static bool Dismissing(Func<bool> action, out int shown) {
+            int count = 0;
+            Timer t = new Timer { Interval = 100 };
+            t.Tick += delegate {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList()) {
+                    count++;
+                    f.Close();
+                }
+            };
+            t.Start();
+            try {
+                return action();
+            }
+            finally {
+                t.Dispose();
+                shown = count;
+            }
         }
 
         public static string TempFile(string text, string extension = ".csv") {

@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using Prediktor1.Classes;
 using Xunit;
@@ -60,9 +63,16 @@ namespace Prediktor1.Tests {
             Assert.False(Menu(form, "Edit", "Run").Enabled);
         }
 
+        static NumericUpDown Setting(block b) {
+            return ((Forms.NumberForm)b.GetType().GetField("form").GetValue(b)).numericUpDown1;
+        }
+
         [Fact]
         public void CopyPasteDeleteAndUndo() {
             block b = form.addBlock(typeof(alt), new Point(50, 50), 0);
+            // Ctrl+V before anything is copied pastes nothing
+            Harness.Raise(b, "OnPreviewKeyDown", new PreviewKeyDownEventArgs(Keys.Control | Keys.V));
+            Assert.Single(form.blocks);
             Menu(form, "Edit", "Copy").PerformClick();
             Assert.True(Menu(form, "Edit", "Paste").Enabled);
             Menu(form, "Edit", "Paste").PerformClick();
@@ -94,8 +104,11 @@ namespace Prediktor1.Tests {
         }
 
         [Fact]
-        public void SavedDiagramOpensWithItsBlocksAndLines() {
+        public void SavedDiagramOpensWithItsBlocksLinesAndSettings() {
             SourceToScope();
+            foreach (Type type in new[] { typeof(alt), typeof(avr), typeof(split), typeof(DeleteFirst), typeof(DeleteLast) }) {
+                Setting(form.addBlock(type, new Point(20 + 80 * form.blocks.Count, 200), 0)).Value = 5;
+            }
             string path = Path.ChangeExtension(csv, ".nsp");
             form.saveProject(path);
             Menu(form, "File", "New").PerformClick();
@@ -103,13 +116,51 @@ namespace Prediktor1.Tests {
 
             form.openProject(path);
             File.Delete(path);
-            Assert.Equal(new[] { "Source 1", "Scope 1" }, form.blocks.Cast<block>().Select(b => b.blockName));
+            Assert.Equal(new[] { "Source 1", "Scope 1", "Alternate 1", "Average 1", "Split 1", "Delete first 1", "Delete last 1" }, form.blocks.Cast<block>().Select(b => b.blockName));
+            Assert.All(form.blocks.Cast<block>().Skip(2), b => Assert.Equal(5, Setting(b).Value));
             Line l = (Line)form.Lines[0];
             Assert.Same(form.blocks[0], l.outputBlock);
             Assert.Same(form.blocks[1], l.inputBlock);
             Assert.Contains(l.mark1, form.image.Controls.Cast<Control>());
             Assert.Contains(form.blocks[0], ((Sensor)l.inputBlock.sensors[0]).ConnectedWith.Cast<object>());
             Assert.Equal(Color.Green, l.mark2.color);
+        }
+
+        [Serializable]
+        class NotADiagramPart {
+            public static bool made;
+
+            [OnDeserialized]
+            void Made(StreamingContext context) {
+                made = true;
+            }
+        }
+
+        [Fact]
+        public void OpeningAFileThatHoldsAnotherTypeMakesNothingOfIt() {
+            string path = Path.ChangeExtension(csv, ".nsp");
+            using (FileStream fs = File.Create(path)) {
+                new BinaryFormatter().Serialize(fs, new ArrayList { new ArrayList(), new ArrayList { new NotADiagramPart() } });
+            }
+            int shown;
+            Harness.Dismissing(() => { form.openProject(path); return true; }, out shown);
+            File.Delete(path);
+            Assert.Equal(1, shown);
+            Assert.False(NotADiagramPart.made);
+            Assert.Empty(form.blocks);
+        }
+
+        [Fact]
+        public void DraggingTheSelectionBoxDownLeftOrUpRightSelectsTheBlocksInIt() {
+            block a = form.addBlock(typeof(alt), new Point(100, 100), 0);
+            block b = form.addBlock(typeof(avr), new Point(300, 100), 0);
+            foreach (Point[] drag in new[] { new[] { new Point(200, 60), new Point(50, 180) }, new[] { new Point(250, 180), new Point(400, 60) } }) {
+                // the canvas takes the box's start from the pointer
+                Cursor.Position = form.image.PointToScreen(drag[0]);
+                Harness.Drag(form.image, drag[0], new Size(drag[1].X - drag[0].X, drag[1].Y - drag[0].Y));
+                Assert.Equal(drag[1].X < drag[0].X, a.selected);
+                Assert.Equal(drag[1].X > drag[0].X, b.selected);
+            }
         }
 
         [Fact]

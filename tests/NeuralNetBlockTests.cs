@@ -92,6 +92,7 @@ namespace Prediktor1.Tests {
             Control.ControlCollection tab = nn.form.tabControl1.TabPages[1].Controls;
             int shown = tab.Count;
             Assert.NotEmpty(tab);
+            Control[] first = tab.Cast<Control>().ToArray();
 
             // a second run with other expected data replaces the network on the tab
             string other = Harness.TempFile("y\n1\n0\n0\n0\n");
@@ -100,6 +101,7 @@ namespace Prediktor1.Tests {
             Assert.True(form.check());
             Run();
             Assert.Equal(shown, tab.Count);
+            Assert.All(first, c => Assert.True(c.IsDisposed));
             NeuralNetworkT.Neuron output = nn.net.OutputLayer.Cast<NeuralNetworkT.Neuron>().Single();
             Assert.Contains(output.m_graphicRepresentation, tab.Cast<Control>());
             Assert.Equal((int)(output.Output * 100), tab.OfType<ProgressBar>().Single().Value);
@@ -132,17 +134,34 @@ namespace Prediktor1.Tests {
             Assert.Contains("Output layer 1 - has unsatisfactory input!", nn.form.tbLog.Text);
             Assert.False(((block)form.blocks[1]).check());
             Assert.Contains("Neural network 1 - Neural network does not contain expected data block!", form.tbLog.Text);
+            // the output layer without expected data ends the layer sizes unchanged
+            Assert.Equal(new[] { 2, 3 }, ((block)nn.form.blocks[2]).getLayerSchema(new[] { 2, 3 }));
+        }
+
+        [Fact]
+        public void DoubleClickingABlockWhoseDialogIsOpenKeepsTheDialogOpen() {
+            Build();
+            foreach (block b in new[] { sc, (block)nn.form.blocks[0], (block)nn.form.blocks[2] }) {
+                b.openForm();
+                Form dialog = (Form)b.GetType().GetField("form").GetValue(b);
+                Harness.Raise(b, "OnDoubleClick", EventArgs.Empty);
+                Assert.True(dialog.Visible);
+                Assert.False(dialog.Modal);
+                dialog.Close();
+            }
         }
 
         [Fact]
         public void SavedNetworkOpensWithItsInnerDiagramAndRunsAgain() {
             Build();
+            ((hiddenLayer)nn.form.blocks[1]).form.numericUpDown1.Value = 5;
             Reopen();
 
             neuralNet loaded = form.blocks.OfType<neuralNet>().Single();
             Assert.NotSame(nn, loaded);
             Assert.Equal(new[] { "Input Layer 1", "Hidden layer 1", "Output layer 1", "Expected data 1" }, loaded.form.blocks.Cast<block>().Select(b => b.blockName));
             Assert.Equal(3, loaded.form.Lines.Count);
+            Assert.Equal(5, ((hiddenLayer)loaded.form.blocks[1]).form.numericUpDown1.Value);
             loaded.form.Show();
             Assert.All(loaded.form.blocks.Cast<block>(), b => Assert.Same(loaded.form.image, b.Parent));
             block hidden = (block)loaded.form.blocks[1];

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using NeuralNetworkT;
+using Prediktor1.Classes;
 using Xunit;
 
 namespace Prediktor1.Tests {
@@ -48,6 +49,20 @@ namespace Prediktor1.Tests {
             net.Train(null, -5, 5, 4, 10, 10, 0.1, 0.11, 3, inputs, xor, start);
             Assert.True(SummedError() < before);
             Assert.All(net.m_layers.Skip(1).SelectMany(l => l).SelectMany(n => n.Input.Values), f => Assert.InRange(f.Weight, -5, 5));
+        }
+
+        [Fact]
+        public void SomaTakesItsLeaderFromItsOwnPopulationOnEveryCall() {
+            int connections = net.Initialize(1, new[] { 2, 3, 1 });
+            double[][] zeros = inputs.Select(row => new double[] { 0 }).ToArray();
+            // weights of 5 drive every output near 1, the worst start for expected zeros
+            double[] worst = Enumerable.Repeat(5.0, connections).ToArray();
+            int[] lower = Enumerable.Repeat(-5, connections).ToArray(), upper = Enumerable.Repeat(5, connections).ToArray();
+            SOMA soma = new SOMA(net);
+            soma.All2All_OneAfterAnother(0.11, 3, 0.1, 0, 0, 2, lower, upper, inputs, zeros, worst);
+            soma.All2All_OneAfterAnother(0.11, 3, 0.1, 0, 0, 1, lower, upper, inputs, zeros, worst);
+            Assert.Equal(0, soma.LeaderIndex);
+            Assert.All(net.m_layers.Skip(1).SelectMany(l => l).SelectMany(n => n.Input.Values), f => Assert.Equal(5, f.Weight));
         }
 
         [Fact]

@@ -325,10 +325,11 @@ namespace Prediktor1.Classes {
                     bmpDestination = new Bitmap(image.Image);
                 }
                 else {
+                    // The filled background is the saved picture's own; the canvas keeps its grid.
                     bmpDestination = new Bitmap(image.Width, image.Height);
-                    bmpBack = new Bitmap(image.Width, image.Height);
-                    Graphics.FromImage(bmpBack).Clear(FillColor);
-                    bmpDestination = (Bitmap)bmpBack.Clone();
+                    Bitmap filled = new Bitmap(image.Width, image.Height);
+                    Graphics.FromImage(filled).Clear(FillColor);
+                    bmpDestination = (Bitmap)filled.Clone();
                 }
 
                 using (Graphics g = Graphics.FromImage(bmpDestination)) {
@@ -355,7 +356,7 @@ namespace Prediktor1.Classes {
                         }
                     }
                     catch (Exception ex) {
-
+                        MessageBox.Show("Cannot save the image: " + ex.Message);
                     }
                 }
             }
@@ -499,10 +500,10 @@ namespace Prediktor1.Classes {
                 Rectangle r;
                 //inverse the rectangle if mouse move up past starting point
                 if (curPos.Y > startPos.Y) {
-                    r = new Rectangle(startPos.X, startPos.Y, curPos.X - startPos.X, curPos.Y - startPos.Y);
+                    r = new Rectangle(Math.Min(startPos.X, curPos.X), startPos.Y, Math.Abs(curPos.X - startPos.X), curPos.Y - startPos.Y);
                 }
                 else {
-                    r = new Rectangle(curPos.X, curPos.Y, startPos.X - curPos.X, startPos.Y - curPos.Y);
+                    r = new Rectangle(Math.Min(curPos.X, startPos.X), curPos.Y, Math.Abs(startPos.X - curPos.X), startPos.Y - curPos.Y);
                 }
 
                 Graphics g = null;
@@ -510,6 +511,7 @@ namespace Prediktor1.Classes {
                 Pen rectPen = new Pen(Color.Black, 1);
                 rectPen.DashStyle = DashStyle.Dash;
                 g.DrawRectangle(rectPen, r);
+                rectPen.Dispose();
 
                 g.Dispose();
                 image.Invalidate();
@@ -576,10 +578,10 @@ namespace Prediktor1.Classes {
                 Rectangle r;
                 //inverse the rectangle if mouse move up past starting point
                 if (endPos.Y > startPos.Y) {
-                    r = new Rectangle(startPos.X, startPos.Y, endPos.X - startPos.X, endPos.Y - startPos.Y);
+                    r = new Rectangle(Math.Min(startPos.X, endPos.X), startPos.Y, Math.Abs(endPos.X - startPos.X), endPos.Y - startPos.Y);
                 }
                 else {
-                    r = new Rectangle(endPos.X, endPos.Y, startPos.X - endPos.X, startPos.Y - endPos.Y);
+                    r = new Rectangle(Math.Min(endPos.X, startPos.X), endPos.Y, Math.Abs(startPos.X - endPos.X), startPos.Y - endPos.Y);
                 }
 
                 foreach (block b in blocks) {
@@ -667,7 +669,8 @@ namespace Prediktor1.Classes {
         }
 
         public void Redraw() {
-            //redraw background
+            //redraw background; the picture it replaces is released
+            Image old = image.Image;
             if (bmpBack != null) {
                 image.Image = (Bitmap)bmpBack.Clone();
             }
@@ -685,6 +688,9 @@ namespace Prediktor1.Classes {
                 DrawLine(line);
             }
             image.Refresh();
+            if (old != null) {
+                old.Dispose();
+            }
         }
 
         public void Mark_MouseDown(object sender, MouseEventArgs e) {
@@ -867,6 +873,7 @@ namespace Prediktor1.Classes {
             s.Title = "Where do you want to save project?";
             s.InitialDirectory = initialDirectory;
             if (s.ShowDialog() == DialogResult.OK) {
+                s.Dispose();
                 return s.FileName;
             }
             s.Dispose();
@@ -885,9 +892,26 @@ namespace Prediktor1.Classes {
             ArrayList list = null;
             using (FileStream fs = File.OpenRead(path)) {
                 BinaryFormatter bf = new BinaryFormatter(null, new System.Runtime.Serialization.StreamingContext(System.Runtime.Serialization.StreamingContextStates.All, owner));
+                bf.Binder = new DiagramBinder();
                 list = (ArrayList)bf.Deserialize(fs);
             }
             return list;
+        }
+
+        /// <summary>
+        /// Lets a project file name only this program's own types and the framework types that a
+        /// saved diagram holds; any other type stops the loading before it is made.
+        /// </summary>
+        private sealed class DiagramBinder : System.Runtime.Serialization.SerializationBinder {
+            public override Type BindToType(string assemblyName, string typeName) {
+                Type type = Array.Find(diagramTypes, t => t.FullName == typeName) ?? typeof(DDForm).Assembly.GetType(typeName);
+                if (type == null) {
+                    throw new System.Runtime.Serialization.SerializationException("A diagram holds no " + typeName + ".");
+                }
+                return type;
+            }
+
+            private static readonly Type[] diagramTypes = { typeof(ArrayList), typeof(Color), typeof(Point), typeof(Rectangle), typeof(Size) };
         }
 
         public virtual void ClearLineGraph() {
@@ -907,9 +931,13 @@ namespace Prediktor1.Classes {
             Bitmap bmp = new Bitmap(bmpDestination);
             Graphics g = Graphics.FromImage(bmp);
             e.Graphics.DrawImage(bmp, x + 2, y + lineHeight + 2, e.MarginBounds.Right - e.MarginBounds.Left - 4, e.MarginBounds.Bottom - e.MarginBounds.Top - lineHeight - 4);
+            g.Dispose();
+            bmp.Dispose();
             y += 25 * lineHeight;
+            printFont.Dispose();
             printFont = new Font("Arial", 10);
             e.Graphics.DrawString('©' + "Neural studio 1.0 (author@mail.example)", printFont, Brushes.Black, x, y);
+            printFont.Dispose();
         }
     }
 }

@@ -32,8 +32,8 @@ namespace Prediktor1.Classes {
 		public			NeuralNetworkT.NeuralNet			net;
 		private			Random 			RandomNumber = new Random();			
 		/// <summary>
-		/// This is not reset by All2All_OneAfterAnother, so a later call reports a seed leader only
-		/// if it beats the best cost from earlier calls.
+		/// All2All_OneAfterAnother resets this and LeaderIndex, so each call finds its own leader
+		/// among its own population.
 		/// </summary>
 		public			double			LeaderCost = Int32.MaxValue;
 		/// <summary>
@@ -58,6 +58,8 @@ namespace Prediktor1.Classes {
 			bool[] BB_Maska = new bool[Dim];
 			double[] V_POMIG1 		= new double[Dim];
 			double[] V_PomIndd		= new double[Dim];
+			LeaderCost = Int32.MaxValue;
+			LeaderIndex = 0;
 			
 			// stvaranje pocetne populacije
 			for (int i=0 ; i<PopSize ; i++) {
@@ -140,6 +142,7 @@ namespace Prediktor1.Classes {
 												System.Threading.Interlocked.Increment(ref leaders);
 												LeaderCost = cost;
 												LeaderIndex = i;
+												onNewLeader(cost, V_PomIndd);
 												break;
 											}							
 									}
@@ -241,8 +244,9 @@ namespace Prediktor1.Classes {
 		}
 		#endregion
 		/// <summary>
-		/// Builds a text formula for each output from the hidden neurons' input weights and biases,
-		/// restarting input numbering for each hidden neuron, and shows it in a message box.
+		/// Builds a text formula for each output from the hidden neurons' input weights and biases
+		/// and the output's bias, restarting input numbering for each hidden neuron, and shows it
+		/// in a message box.
 		/// </summary>
 		private void preved(object sender, EventArgs e)
 		{
@@ -251,15 +255,19 @@ namespace Prediktor1.Classes {
 			foreach (NeuralNetworkT.INeuron output in net.OutputLayer) {
 				NeuralNetworkT.Neuron outputNeuron = (NeuralNetworkT.Neuron)output;
 				builder.Append("output "+outputnum.ToString()+"=1 / (1 + Exp(-((");
+				string separator = "";
 				foreach (NeuralNetworkT.Neuron hidden in net.HiddenLayers) {
 					int inputsIdx=0;
-					builder.Append("1 / (1 + Exp(-(");
+					builder.Append(separator+"1 / (1 + Exp(-(");
+					separator = "+";
 					foreach (KeyValuePair<NeuralNetworkT.INeuronSignal, NeuralNetworkT.NeuralFactor> input_parameters in hidden.m_input){
 						builder.Append("input"+inputsIdx.ToString()+"*"+input_parameters.Value.Weight.ToString()+"+");
 						inputsIdx++;
 					}
 					builder.Append(hidden.m_bias.Weight.ToString()+")))");
 				}
+				builder.Append(")+"+outputNeuron.m_bias.Weight.ToString()+")))\r\n");
+				outputnum++;
 			}
 			MessageBox.Show(builder.ToString());
 		}
