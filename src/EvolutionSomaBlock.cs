@@ -101,8 +101,7 @@ namespace Prediktor1
                     MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                     parrent.Mark_MouseDown(this, p);
             }
-            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
-            else form.ShowDialog();
+            form.Open();
         }
         #endregion
 

@@ -84,9 +84,7 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new AlternateForm(this);
-            // A diagram saved before the setting was stored keeps the default.
-            foreach (System.Runtime.Serialization.SerializationEntry entry in info)
-                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
+            restoreSetting(info, form.numericUpDown1);
             parrent.image.Controls.Add(this);
             SensorClick += new ClickHandler(parrent.b_SensorClick);
             parrent.tt.SetToolTip(this, blockName);
@@ -106,8 +104,7 @@ namespace Prediktor1
         {
             if (parrent.drawLine)
                 parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
-            else form.ShowDialog();
+            form.Open();
         }
 
         public override bool inputCheck(int[] data, DataTable schema, block sender)

@@ -82,9 +82,7 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new Forms.AverageForm(this);
-            // A diagram saved before the setting was stored keeps the default.
-            foreach (SerializationEntry entry in info)
-                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
+            restoreSetting(info, form.numericUpDown1);
 
             parrent.image.Controls.Add(this);
             SensorClick += new block.ClickHandler(parrent.b_SensorClick);
@@ -105,8 +103,7 @@ namespace Prediktor1
                     MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
                     parrent.Mark_MouseDown(this, p);
             }
-            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
-            else form.ShowDialog();
+            form.Open();
         }
         #endregion
         public override bool inputCheck(int[] data, DataTable schema, block sender)

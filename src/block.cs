@@ -138,6 +138,16 @@ namespace Prediktor1
         }
 
         /// <summary>
+        /// Sets a loading block's setting to the value its GetObjectData saved as "Value1"; a
+        /// diagram saved before the setting was stored keeps the default.
+        /// </summary>
+        protected static void restoreSetting(SerializationInfo info, NumericUpDown setting)
+        {
+            foreach (SerializationEntry entry in info)
+                if (entry.Name == "Value1") setting.Value = (decimal)entry.Value;
+        }
+
+        /// <summary>
         /// io is not read here. Because the block is added to the canvas's Controls, Location is in
         /// canvas coordinates. The selection mark is placed from Width and Height, so Size must be
         /// set first: a 60x40 block gets a 5x5 mark at (55,35).

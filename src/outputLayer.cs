@@ -93,8 +93,7 @@ namespace Prediktor1
         {
             if (parrent.drawLine)
                 parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
-            else form.ShowDialog();
+            form.Open();
         }
         public override bool inputCheck(int[] data, DataTable schema, block sender)
         {

@@ -90,9 +90,7 @@ namespace Prediktor1
 
             this.DoubleClick += new EventHandler(blockDoubleClick);
             form = new Forms.SplitForm(this);
-            // A diagram saved before the setting was stored keeps the default.
-            foreach (SerializationEntry entry in info)
-                if (entry.Name == "Value1") form.numericUpDown1.Value = (decimal)entry.Value;
+            restoreSetting(info, form.numericUpDown1);
 
             parrent.image.Controls.Add(this);
             SensorClick += new block.ClickHandler(parrent.b_SensorClick);
@@ -125,8 +123,7 @@ namespace Prediktor1
             {
                 form.label2.Text = "Row count : Please insert valid input first!";
             }
-            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
-            else form.ShowDialog();
+            form.Open();
         }
         #endregion
         /// <summary>

@@ -37,6 +37,15 @@ namespace Prediktor1.Forms {
             this.AcceptButton = okButton;
         }
 
+        /// <summary>
+        /// Shows the dialog modally for a double-click on its block; when the block's openForm
+        /// already shows it, it is brought forward instead, as a visible form cannot become a dialog.
+        /// </summary>
+        public void Open() {
+            if (this.Visible) this.Activate();
+            else this.ShowDialog();
+        }
+
         protected override void OnFormClosing(FormClosingEventArgs e) {
             base.OnFormClosing(e);
             if (e.CloseReason == CloseReason.UserClosing && !this.Modal) {
