@@ -16,7 +16,6 @@ namespace Prediktor1
     using System.Windows.Forms;
     using ZedGraph;
     using System.Data;
-    using System.Threading;
     using System.Runtime.Serialization;
 
     [Serializable()]
@@ -31,41 +30,7 @@ namespace Prediktor1
         /// Receives the block that raised the event and the Sensor under the cursor.
         /// </summary>
         public delegate void ClickHandler(block b, Sensor s);
-        private ClickHandler sensorClickHandler = null;
-        /// <summary>
-        /// Each accessor combines or removes the handler on a local copy and publishes it with
-        /// Interlocked.CompareExchange, retrying if another thread replaced the field between the
-        /// read and the swap, so concurrent subscriptions are not lost.
-        /// </summary>
-        public event ClickHandler SensorClick
-        {
-            add
-            {
-                ClickHandler handler;
-                ClickHandler comparand;
-                do
-                {
-                    handler = this.sensorClickHandler;
-                    comparand = handler;
-                    ClickHandler value2 = (ClickHandler)Delegate.Combine(comparand, value);
-                    handler = Interlocked.CompareExchange(ref this.sensorClickHandler, value2, comparand);
-                }
-                while (handler != comparand);
-            }
-            remove
-            {
-                ClickHandler handler;
-                ClickHandler comparand;
-                do
-                {
-                    handler = this.sensorClickHandler;
-                    comparand = handler;
-                    ClickHandler value2 = (ClickHandler)Delegate.Remove(comparand, value);
-                    handler = Interlocked.CompareExchange(ref this.sensorClickHandler, value2, comparand);
-                }
-                while (handler != comparand);
-            }
-        }
+        public event ClickHandler SensorClick;
         /// <summary>
         /// True while a left-button drag is in progress: pb_MouseDown sets it when any block is
         /// selected, pb_MouseMove moves blocks only while it is set, and pb_MouseUp clears it.
@@ -753,9 +718,9 @@ namespace Prediktor1
         /// </summary>
         protected void onSensorClick(Sensor s)
         {
-            if (this.sensorClickHandler != null)
+            if (this.SensorClick != null)
             {
-               this.sensorClickHandler(this, s);
+               this.SensorClick(this, s);
             }
         }
         
