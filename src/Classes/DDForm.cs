@@ -73,7 +73,7 @@ namespace Prediktor1.Classes {
         protected ToolStripMenuItem eucleidianToolStripMenuItem = new ToolStripMenuItem();
 
         protected ToolStripMenuItem colorToolStripMenuItem = new ToolStripMenuItem();
-        protected ToolStripMenuItem j = new ToolStripMenuItem();
+        protected ToolStripMenuItem saveToolStripMenuItem = new ToolStripMenuItem();
 
         public DDForm() {
             //contexmenu for lines
@@ -102,7 +102,7 @@ namespace Prediktor1.Classes {
             this.pasteToolStripMenuItem,
             this.checkToolStripMenuItem,
             this.enlargeToolStripMenuItem,
-            this.j,
+            this.saveToolStripMenuItem,
             this.matrixToolStripMenuItem});
                     this.contextMenuStrip2.Name = "contextMenuStrip2";
                     this.contextMenuStrip2.Size = new System.Drawing.Size(159, 158);
@@ -162,10 +162,10 @@ namespace Prediktor1.Classes {
                     // 
                     // saveToolStripMenuItem
                     // 
-                    this.j.Name = "saveToolStripMenuItem";
-                    this.j.Size = new System.Drawing.Size(158, 22);
-                    this.j.Text = "Save image";
-                    this.j.Click += new System.EventHandler(this.saveToolStripMenuItem_Click);
+                    this.saveToolStripMenuItem.Name = "saveToolStripMenuItem";
+                    this.saveToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
+                    this.saveToolStripMenuItem.Text = "Save image";
+                    this.saveToolStripMenuItem.Click += new System.EventHandler(this.saveToolStripMenuItem_Click);
                     // 
                     // matrixToolStripMenuItem
                     // 
