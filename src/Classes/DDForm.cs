@@ -275,7 +275,6 @@ namespace Prediktor1.Classes {
         }
 
         protected void menuItem3_Click(object sender, EventArgs e) {
-            block b = new block();
             foreach (block bl in blocks) {
                 if (bl.getPos.Contains(tmpPoint)) {
                     bl.copy();
@@ -327,9 +326,7 @@ namespace Prediktor1.Classes {
                 else {
                     // The filled background is the saved picture's own; the canvas keeps its grid.
                     bmpDestination = new Bitmap(image.Width, image.Height);
-                    Bitmap filled = new Bitmap(image.Width, image.Height);
-                    Graphics.FromImage(filled).Clear(FillColor);
-                    bmpDestination = (Bitmap)filled.Clone();
+                    Graphics.FromImage(bmpDestination).Clear(FillColor);
                 }
 
                 using (Graphics g = Graphics.FromImage(bmpDestination)) {
@@ -506,8 +503,7 @@ namespace Prediktor1.Classes {
                     r = new Rectangle(Math.Min(curPos.X, startPos.X), curPos.Y, Math.Abs(startPos.X - curPos.X), startPos.Y - curPos.Y);
                 }
 
-                Graphics g = null;
-                g = Graphics.FromImage(image.Image);
+                Graphics g = Graphics.FromImage(image.Image);
                 Pen rectPen = new Pen(Color.Black, 1);
                 rectPen.DashStyle = DashStyle.Dash;
                 g.DrawRectangle(rectPen, r);
@@ -631,15 +627,12 @@ namespace Prediktor1.Classes {
 
             try {
                 if (!Prediktor1.Properties.Settings.Default.ManhatanLines) {
-                    Graphics g = null;
-                    g = Graphics.FromImage(image.Image);
+                    Graphics g = Graphics.FromImage(image.Image);
                     g.DrawLine(new Pen(Color.Black, line.Width), line.mark1.Center.X, line.mark1.Center.Y, line.mark2.Center.X, line.mark2.Center.Y);
                     g.Dispose();
                 }
                 else {
-                    Graphics g = null;
-                    g = Graphics.FromImage(image.Image);
-                    Bitmap bmp = new Bitmap(image.Image);
+                    Graphics g = Graphics.FromImage(image.Image);
                     g.DrawRectangle(new Pen(Color.Black, line.Width + 1), line.mark1.Center.X + (Math.Abs(line.mark1.Center.X - line.mark2.Center.X) / 2), line.mark1.Center.Y, line.Width + 1, line.Width + 1);
                     g.DrawRectangle(new Pen(Color.Black, line.Width + 1), line.mark1.Center.X + (Math.Abs(line.mark1.Center.X - line.mark2.Center.X) / 2), line.mark2.Center.Y, line.Width + 1, line.Width + 1);
                     g.DrawLines(new Pen(Color.Black, line.Width), new Point[] {
@@ -929,9 +922,7 @@ namespace Prediktor1.Classes {
             e.Graphics.DrawString(docName, printFont, Brushes.Black, new Rectangle(new System.Drawing.Point((int)x, (int)(y - lineHeight - 4)), new Size(e.MarginBounds.Right - e.MarginBounds.Left, (int)lineHeight)), basicFormat);
             e.Graphics.DrawRectangle(new Pen(Brushes.Black), e.MarginBounds.Left, e.MarginBounds.Top, e.MarginBounds.Right - e.MarginBounds.Left, e.MarginBounds.Bottom - e.MarginBounds.Top);
             Bitmap bmp = new Bitmap(bmpDestination);
-            Graphics g = Graphics.FromImage(bmp);
             e.Graphics.DrawImage(bmp, x + 2, y + lineHeight + 2, e.MarginBounds.Right - e.MarginBounds.Left - 4, e.MarginBounds.Bottom - e.MarginBounds.Top - lineHeight - 4);
-            g.Dispose();
             bmp.Dispose();
             y += 25 * lineHeight;
             printFont.Dispose();
