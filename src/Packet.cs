@@ -9,11 +9,9 @@ namespace Prediktor1
 
     public class Packet
     {
-        // Fields
         private DataTable storedData;
         private int[] transforms;
 
-        // Methods
         public Packet()
         {
             this.storedData = new DataTable();
@@ -29,7 +27,6 @@ namespace Prediktor1
             this.transforms = transformations;
         }
 
-        // Properties
         public DataTable getData
         {
             get
