@@ -42,8 +42,8 @@ namespace Prediktor1
             this.DoubleClick += new EventHandler(blockDoubleClick);
             blockName = "Evolution SOMA " + blockNo.ToString();
             // parrent is cast back to the editor form to copy its current schema and data.
-            schema = ((Forms.NeuralNet)(parrent)).schema;
-            packet = ((Forms.NeuralNet)(parrent)).data;
+            schema = ((Forms.NeuralNet)parrent).schema;
+            packet = ((Forms.NeuralNet)parrent).data;
             form = new Forms.EvolutionSoma();
         }
         #region Serialize&Deserialize
@@ -96,11 +96,8 @@ namespace Prediktor1
         #region DoubleClick
         private void blockDoubleClick(object sender, EventArgs e)
         {
-            if ((parrent.drawLine))
-            {
-                    MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                    parrent.Mark_MouseDown(this, p);
-            }
+            if (parrent.drawLine)
+                parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             form.Open();
         }
         #endregion

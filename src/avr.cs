@@ -98,11 +98,8 @@ namespace Prediktor1
         #region DoubleClick
         private void blockDoubleClick(object sender, EventArgs e)
         {
-            if ((parrent.drawLine))
-            {
-                    MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                    parrent.Mark_MouseDown(this, p);
-            }
+            if (parrent.drawLine)
+                parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             form.Open();
         }
         #endregion

@@ -43,7 +43,7 @@ namespace Prediktor1
 
             // The block is stored under its type name with six named values, and the
             // deserializing constructor reads back only the named ones.
-            info.AddValue(this.GetType().ToString(), this, typeof(DeleteFirst    ));
+            info.AddValue(this.GetType().ToString(), this, typeof(DeleteFirst));
             info.AddValue("Location1", this.Location);
             info.AddValue("Size1", this.Size);
             info.AddValue("Sensors1", sensors);
@@ -97,11 +97,8 @@ namespace Prediktor1
         #region DoubleClick
         private void blockDoubleClick(object sender, EventArgs e)
         {
-            if ((parrent.drawLine))
-            {
-                    MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                    parrent.Mark_MouseDown(this, p);
-            }
+            if (parrent.drawLine)
+                parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             form.Open();
         }
       

@@ -34,7 +34,7 @@ namespace Prediktor1
             // The two outputs sit on the right edge at a quarter and three quarters of the height,
             // and the input sits at mid-height on the left. With Height 60 the boxes start at y =
             // 10, 40 and 25.
-            sensors.Add(new Sensor(new Rectangle(new Point(this.Width - 11, this.Height / 4 - 5), new Size(10, 10)), nodeType.output, new System.Collections.ArrayList(),new System .Collections .ArrayList(), 1));
+            sensors.Add(new Sensor(new Rectangle(new Point(this.Width - 11, this.Height / 4 - 5), new Size(10, 10)), nodeType.output, new System.Collections.ArrayList(),new System.Collections.ArrayList(), 1));
             sensors.Add(new Sensor(new Rectangle(new Point(this.Width - 11, 3 * (this.Height / 4) - 5), new Size(10, 10)), nodeType.output, new System.Collections.ArrayList(), new System.Collections.ArrayList(), 2));
             sensors.Add(new Sensor(new Rectangle(new Point(1, this.Height / 2 - 5), new Size(10, 10)), nodeType.input,new System.Collections.ArrayList(),new System.Collections.ArrayList(), 3));
 
@@ -108,11 +108,8 @@ namespace Prediktor1
         {
             // While a connection is being drawn, the double click is also forwarded to
             // Mark_MouseDown as a left-button press at (0, 0).
-            if ((parrent.drawLine))
-            {
-                    MouseEventArgs p = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                    parrent.Mark_MouseDown(this, p);
-            }
+            if (parrent.drawLine)
+                parrent.Mark_MouseDown(this, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             // packet1 is null until inputCheck has succeeded, so the exception is caught and a
             // prompt is shown in place of a count.
             try
