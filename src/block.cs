@@ -171,8 +171,7 @@ namespace Prediktor1
 
         public bool check()
         {
-            bool rez = propageteToOutputForCheck();
-            return rez;
+            return propageteToOutputForCheck();
         }
 
         /// <summary>
@@ -545,7 +544,6 @@ namespace Prediktor1
         /// </summary>
         public void copy()
         {
-            parrent.inbox = this;
             parrent.inbox = this;
             parrent.enablePasting = true;
             

@@ -162,8 +162,6 @@ namespace Prediktor1.Classes {
 			double[] items = new double[Dim];
 			for (int q=0 ; q<Dim ; q++) items[q] = V_Populacija[LeaderIndex, q];
 			
-			int numberOfPerceptrons =  net.PerceptionLayer.Count;
-			
 			
 			// Scoring the leader's weights once more leaves them loaded in the network.
 			run(items, inputsTonet, outputsDesired);
