@@ -35,7 +35,7 @@ namespace Prediktor1
         /// True while a left-button drag is in progress: pb_MouseDown sets it when any block is
         /// selected, pb_MouseMove moves blocks only while it is set, and pb_MouseUp clears it.
         /// </summary>
-        protected bool control = false;
+        protected bool dragging = false;
         /// <summary>
         /// Drag origin in this block's client coordinates, captured on mouse down; Width holds X
         /// and Height holds Y.
@@ -862,7 +862,7 @@ namespace Prediktor1
                                 {
                                     // The drag origin is this block's press point, even when other
                                     // selected blocks move along with it.
-                                    this.control = true;
+                                    this.dragging = true;
                                     this.loc.Width = e.X;
                                     this.loc.Height = e.Y;
                                 }
@@ -893,7 +893,7 @@ namespace Prediktor1
             parrent.toolStripStatusLabel1.Text = "X: " + mousePos.X.ToString() + " Y: " + mousePos.Y.ToString();
 
             {
-                if (this.control)
+                if (this.dragging)
                 {
                     Size l = new Size(e.X, e.Y);
                     bool redraw = false;
@@ -938,13 +938,13 @@ namespace Prediktor1
         /// </summary>
         protected void pb_MouseUp(object sender, MouseEventArgs e)
         {
-            if (this.control)
+            if (this.dragging)
             {
                 this.parrent.History.Push(new object[] { new ArrayList(parrent.blocks), new ArrayList(parrent.Lines) });
 
             }
             this.selectActive(this);
-            this.control = false;
+            this.dragging = false;
         }
 
     }

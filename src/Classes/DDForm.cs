@@ -794,8 +794,8 @@ namespace Prediktor1.Classes {
                 tbLog.Clear();
                 refrshTreeViewDatatables();
 
-                bool din = true;
-                bool sink = true;
+                bool noSource = true;
+                bool noSink = true;
                 if (blocks.Count == 0) {
                     enableRun(false);
                     tbLog.Text += "Drag & drop some functional blocks first!";
@@ -814,7 +814,7 @@ namespace Prediktor1.Classes {
                 bool temp = false;
                 foreach (block b in blocks) {
                     if (b.GetType().Equals(typeof(source)) || b.GetType().Equals(typeof(inputLayer))) {
-                        din = false;
+                        noSource = false;
                         temp = b.check();
                         if (!temp) {
                             tbLog.Text += "------------------------------------------------------------" + (tbLog.Lines.Length - 1) + " Errors ------------------------------------------------------------\r\n";
@@ -827,12 +827,12 @@ namespace Prediktor1.Classes {
 
                 foreach (block b in blocks) {
                     if (b.GetType().Equals(typeof(scope)) || b.GetType().Equals(typeof(textFile))) {
-                        sink = false;
+                        noSink = false;
                         break;
                     }
                 }
 
-                if (din) {
+                if (noSource) {
                     enableRun(false);
                     tbLog.Text += "No source block! Drag & drop at least one source block.\r\n";
                     tbLog.Text += "------------------------------------------------------------" + (tbLog.Lines.Length - 1) + " Errors ------------------------------------------------------------\r\n";
@@ -840,7 +840,7 @@ namespace Prediktor1.Classes {
                 }
                 if (this.GetType().ToString().Equals(typeof(Form1).ToString()))
                 {
-                    if (sink)
+                    if (noSink)
                     {
                         enableRun(false);
                         tbLog.Text += "No output block! Connect at least one scope or output to file block.\r\n";
