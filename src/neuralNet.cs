@@ -190,8 +190,7 @@ namespace Prediktor1
             // The main window's check runs both before the dialog and after it, so it also sees
             // any edits made in the form.
             parrent.check();
-            if (form.Visible) form.Activate(); // shown by openForm, it cannot become a dialog
-            else form.ShowDialog();
+            form.Open();
             parrent.check();
         }
         /// <summary>

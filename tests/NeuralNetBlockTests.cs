@@ -152,6 +152,37 @@ namespace Prediktor1.Tests {
         }
 
         [Fact]
+        public void DialogShownByOpenFormAndClosedClosesWhenItsBlockIsDoubleClicked() {
+            Build();
+            foreach (block b in new[] { sc, (block)nn.form.blocks[1], nn }) {
+                b.openForm();
+                Form dialog = (Form)b.GetType().GetField("form").GetValue(b);
+                dialog.Close();
+                int ticks = 0;
+                Timer t = new Timer { Interval = 200 };
+                t.Tick += delegate {
+                    if (++ticks == 1) {
+                        // OK, or closing the window where there is no OK
+                        if (dialog.AcceptButton != null) dialog.AcceptButton.PerformClick();
+                        else dialog.Close();
+                    }
+                    else {
+                        // the loop is stuck: end it, so that the test fails instead of hanging
+                        dialog.Enabled = true;
+                        dialog.Close();
+                    }
+                };
+                t.Start();
+                Harness.Raise(b, "OnDoubleClick", EventArgs.Empty);
+                t.Dispose();
+                Assert.Equal(1, ticks);
+                Assert.False(dialog.Visible);
+                Assert.False(dialog.IsDisposed);
+                Assert.True(form.Enabled);
+            }
+        }
+
+        [Fact]
         public void SavedNetworkOpensWithItsInnerDiagramAndRunsAgain() {
             Build();
             ((hiddenLayer)nn.form.blocks[1]).form.numericUpDown1.Value = 5;

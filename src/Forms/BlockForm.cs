@@ -43,7 +43,11 @@ namespace Prediktor1.Forms {
         /// </summary>
         public void Open() {
             if (this.Visible) this.Activate();
-            else this.ShowDialog();
+            else {
+                // a dialog that was shown and hidden is still an open form, which ShowDialog disables
+                if (this.IsHandleCreated) this.DestroyHandle();
+                this.ShowDialog();
+            }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e) {

@@ -64,6 +64,19 @@ namespace Prediktor1.Forms {
             return placeBlock(type, location, size, 0);
         }
 
+        /// <summary>
+        /// Shows the editor modally for a double-click on its block; when the block's openForm
+        /// already shows it, it is brought forward instead, as a visible form cannot become a dialog.
+        /// </summary>
+        public void Open() {
+            if (this.Visible) this.Activate();
+            else {
+                // an editor that was shown and hidden is still an open form, which ShowDialog disables
+                if (this.IsHandleCreated) this.DestroyHandle();
+                this.ShowDialog();
+            }
+        }
+
         // the block shows this form again, so closing a form shown with Show only hides it
         private void NeuralNet_FormClosing(object sender, FormClosingEventArgs e) {
             if (e.CloseReason == CloseReason.UserClosing && !this.Modal) {
